@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace LormeBex.Helper.CustomControl
+{
+    /// <summary>
+    /// List cell type with no behaviour of its own beyond ViewCell.
+    /// </summary>
+    public class CustomListViewCell : ViewCell
+    {
+        public CustomListViewCell()
+        {
+        }
+    }
+}

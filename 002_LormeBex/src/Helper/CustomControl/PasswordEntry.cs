@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace LormeBex.Helper.CustomControl
+{
+    public class PasswordEntry : Entry
+    {
+        public PasswordEntry()
+        {
+        }
+    }
+}
