@@ -1,9 +1,9 @@
-namespace LormeBex.Model
+namespace Torlalor.PowerCommand.MobileClient.Models
 {
     /// <summary>
     /// Postal address parts with plain setters and no notification.
     /// </summary>
-    public class SiteAddressModel
+    public class AddressInfoModel
     {
         private string _city;
         public string City
@@ -32,6 +32,10 @@ namespace LormeBex.Model
             get { return _line1; }
             set { _line1 = value; }
         }
+
+        public decimal? Latitude { get; set; }
+
+        public decimal? Longitude { get; set; }
 
         private string _zipCode;
         public string ZipCode
