@@ -3,7 +3,9 @@
 // a dialog on the device screen and opens Device.OpenUri addresses in another app. Nothing is drawn: native
 // sizes are empty and renderers build their views for no screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -139,25 +141,52 @@ namespace Xamarin.Forms.Platform.Android
 {
     using global::Android.Views;
 
-    /// <summary>The activity that hosts a Forms app: the app's main page is shown (it appears, and a new main
-    /// page replaces it), and Back goes to the app's navigation first.</summary>
+    /// <summary>The activity that hosts a Forms app. The app's pages are on the platform (so Page.DisplayAlert
+    /// shows); the page on top (of the modal stack, else the main page, down through navigation pages) appears,
+    /// and the one it covers disappears; Back goes to the app's navigation first.</summary>
     public class FormsApplicationActivity : Activity
     {
+        List<Page> shown = new List<Page>();
+
         protected void LoadApplication(Application application)
         {
             Application.Current = application;
-            application.PropertyChanging += (s, e) =>
+            application.DescendantAdded += (s, e) =>
             {
-                if (e.PropertyName == nameof(Application.MainPage))
-                    application.MainPage?.SendDisappearing();
+                OnPlatform(e.Element);
+                if (e.Element is Page)
+                    DeviceScreen.Post(ShowTopPage);
             };
-            application.PropertyChanged += (s, e) =>
+            application.DescendantRemoved += (s, e) =>
             {
-                if (e.PropertyName == nameof(Application.MainPage))
-                    application.MainPage?.SendAppearing();
+                if (e.Element is Page)
+                    DeviceScreen.Post(ShowTopPage);
             };
+            if (application.MainPage != null)
+                OnPlatform(application.MainPage);
             application.SendStart();
-            application.MainPage?.SendAppearing();
+            ShowTopPage();
+        }
+
+        static void OnPlatform(Element element)
+        {
+            if (element is Page page)
+                page.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                OnPlatform(child);
+        }
+
+        void ShowTopPage()
+        {
+            var main = Application.Current?.MainPage;
+            var pages = new List<Page>();
+            for (var page = main?.Navigation.ModalStack.LastOrDefault() ?? main; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+                pages.Add(page);
+            foreach (var page in shown.Except(pages).Reverse())
+                page.SendDisappearing();
+            foreach (var page in pages.Except(shown))
+                page.SendAppearing();
+            shown = pages;
         }
 
         public override void OnBackPressed()
