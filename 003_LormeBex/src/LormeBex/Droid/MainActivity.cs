@@ -25,6 +25,10 @@ using Android.Gms.Analytics;
 using Calligraphy.Xamarin;
 using Orientation = Android.Widget.Orientation;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Label), typeof(LormeBex.Droid.CustomFontStyleLabel))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ContentPage), typeof(LormeBex.Droid.CustomNavigationPageRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(SegmentedControl), typeof(LormeBex.Droid.SegmentedControlRenderer))]
+
 namespace LormeBex.Droid
 {
     /// <summary>
@@ -76,7 +80,7 @@ namespace LormeBex.Droid
                 base.OnCreate(bundle);
 
                 // BHFIVE-3854: Setting custom expressway font for Android.
-                string fontName = FontHandler.GetCustomFontName(FontWeight.Book, FontPlatform.Android);
+                string fontName = FontHandler.GetCustomFontName(FontWeight.Regular, FontPlatform.Android);
                 // Set before Forms starts and LoadApplication inflates views, so they pick up this
                 // default font.
                 CalligraphyConfig.InitDefault(new CalligraphyConfig.Builder().SetDefaultFontPath(fontName).Build());
@@ -232,7 +236,7 @@ namespace LormeBex.Droid
     }
 
     /// <summary>
-    /// Sets every label's FontFamily to the book-weight Android font, overriding whatever shared
+    /// Sets every label's FontFamily to the regular-weight Android font, overriding whatever shared
     /// code set.
     /// </summary>
     public class CustomFontStyleLabel : LabelRenderer
@@ -249,7 +253,7 @@ namespace LormeBex.Droid
             if (e.NewElement != null)
             {
                 Xamarin.Forms.Label label = e.NewElement;
-                label.FontFamily = FontHandler.GetCustomFontName(FontWeight.Book, FontPlatform.Android);
+                label.FontFamily = FontHandler.GetCustomFontName(FontWeight.Regular, FontPlatform.Android);
             }
         }
     }
@@ -271,7 +275,7 @@ namespace LormeBex.Droid
 
             textview.SetTextColor(Color.White);
            
-            string fontName = FontHandler.GetSelectedFont(FontWeight.Book);
+            string fontName = FontHandler.GetSelectedFont(FontWeight.Regular);
             // Reads the font file from the "Fonts" folder in assets; a missing file makes
             // CreateFromAsset throw.
             Android.Graphics.Typeface typeface = Android.Graphics.Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, string.Format("Fonts/{0}", fontName));
@@ -388,7 +392,7 @@ namespace LormeBex.Droid
                 {
                     button = (SegmentedControlButton)uiInflater.Inflate(Resource.Layout.SegmentedControlButton, null);
                 }
-                string fontName = FontHandler.GetSelectedFont(FontWeight.Book);
+                string fontName = FontHandler.GetSelectedFont(FontWeight.Regular);
                 Android.Graphics.Typeface typeface = Android.Graphics.Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, string.Format("Fonts/{0}", fontName));
                 button.Typeface = typeface;
                 button.Text = childElement.Text;

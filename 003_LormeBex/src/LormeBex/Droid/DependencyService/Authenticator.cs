@@ -21,7 +21,6 @@ using LormeBex.Helper.Enum;
 using Torlalor.PowerCommand.MobileClient;
 using Torlalor.PowerCommand.MobileClient.Clients;
 using Torlalor.PowerCommand.MobileClient.Models;
-using Torlalor.PowerCommand.MobileClient.Timers;
 using LormeBex.Repository;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Experimental.IdentityModel.Clients.ActiveDirectory;
@@ -29,14 +28,12 @@ using Microsoft.Identity.Client;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Color = Android.Graphics.Color;
-using Environment = Torlalor.PowerCommand.MobileClient.Environment;
 using Xamarin.Forms.Platform.Android;
 using Debug = System.Diagnostics.Debug;
-using LormeBex.Helper.Droid;
 using IOPath = System.IO.Path;
 using LormeBex.Helper.CustomControl;
-using Android.Provider;
-using LormeBex.CustomControls;
+
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.Authenticator))]
 
 namespace LormeBex.Droid.DependencyService
 {
@@ -106,7 +103,7 @@ namespace LormeBex.Droid.DependencyService
         }
 
         /// <summary>
-        /// Returns AuthType.None when no type was saved; a saved string that names no AuthType
+        /// Returns AuthType.NOTHING when no type was saved; a saved string that names no AuthType
         /// member makes Enum.Parse throw.
         /// </summary>
         public AuthType GetSavedUserType()
@@ -119,7 +116,7 @@ namespace LormeBex.Droid.DependencyService
                 return (AuthType)Enum.Parse(typeof(AuthType), typeString);
             }
 
-            return (AuthType)Enum.Parse(typeof(AuthType), AuthType.None.ToString());
+            return (AuthType)Enum.Parse(typeof(AuthType), AuthType.NOTHING.ToString());
         }
 
         public void ClearCache()
@@ -295,7 +292,7 @@ namespace LormeBex.Droid.DependencyService
             string clientId = environmentSettings.ClientId;
             string authority = environmentSettings.AuthoritySignInB2C;
             string signInPolicy = environmentSettings.SignInPolicyB2C;
-            if (authType == AuthType.Contractor)
+            if (authType == AuthType.COLA)
             {
                 authority = environmentSettings.AuthoritySignInCOLA;
                 signInPolicy = environmentSettings.SignInPolicyCOLA;

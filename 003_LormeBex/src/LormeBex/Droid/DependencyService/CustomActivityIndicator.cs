@@ -5,12 +5,9 @@ using Android.Views;
 using Android.Widget;
 using LormeBex.Helper;
 using LormeBex.Helper.Common;
-using LormeBex.Helper.Droid;
 using LormeBex.Helper.Enum;
 using Torlalor.PowerCommand.MobileClient;
 using Torlalor.PowerCommand.MobileClient.Models;
-using Torlalor.PowerCommand.MobileClient.Timers;
-using LormeBex.Blocks;
 using LormeBex.Repository;
 using Xamarin.Forms;
 using Task = System.Threading.Tasks.Task;
@@ -207,8 +204,8 @@ namespace LormeBex.Droid.DependencyService
 
         void doNotshowAgain(object sender, EventArgs e)
         {
-            // Only "Don't show again" clears the FirstLogin property; "Show again" just closes.
-            PropertiesModel propertiesModel = App.PropertyModel.Get(PropertyEnum.FirstLogin);
+            // Only "Don't show again" clears the IsWelcomePageVisible property; "Show again" just closes.
+            PropertiesModel propertiesModel = App.PropertyModel.Get(PropertyEnum.IsWelcomePageVisible);
             propertiesModel.Value = false;
             App.PropertyModel.Update(propertiesModel);
             Dismiss();
@@ -288,17 +285,17 @@ namespace LormeBex.Droid.DependencyService
 
         private void GotItCicked(object sender, EventArgs e)
         {
-            // Case 2 clears FirstNotification and case 3 clears StartCoachMark, so each tip is
-            // marked as seen.
+            // Case 2 clears IsMarkAsViewedCoachMarkPageVisible and case 3 clears
+            // IsCommandCoachMarkPageVisible, so each tip is marked as seen.
             switch (_popupScreenNumber)
             {
                 case 2:
-                    PropertiesModel propertiesModel = App.PropertyModel.Get(PropertyEnum.FirstNotification);
+                    PropertiesModel propertiesModel = App.PropertyModel.Get(PropertyEnum.IsMarkAsViewedCoachMarkPageVisible);
                     propertiesModel.Value = false;
                     App.PropertyModel.Update(propertiesModel);
                     break;
                 case 3:
-                    PropertiesModel propertiesModel1 = App.PropertyModel.Get(PropertyEnum.StartCoachMark);
+                    PropertiesModel propertiesModel1 = App.PropertyModel.Get(PropertyEnum.IsCommandCoachMarkPageVisible);
                     propertiesModel1.Value = false;
                     App.PropertyModel.Update(propertiesModel1);
                     break;

@@ -1,5 +1,7 @@
 using LormeBex.Helper.DependencyInterface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.DetectJailbrokenService))]
+
 namespace LormeBex.Droid.DependencyService
 {
     /// <summary>

@@ -6,6 +6,8 @@ using System;
 using Xamarin.Forms;
 using LormeBex.Repository;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.GoogleAnalyticsService))]
+
 namespace LormeBex.Droid.DependencyService
 {
     /// <summary>

@@ -6,6 +6,8 @@ using LormeBex.Helper.DependencyInterface;
 using LormeBex.Helper.Enum;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.Network))]
+
 namespace LormeBex.Droid.DependencyService
 {
     /// <summary>
@@ -32,7 +34,7 @@ namespace LormeBex.Droid.DependencyService
                 bool isWifi = ni.Type == ConnectivityType.Wifi;
                 if (isWifi == true)
                 {
-                    return NetworkStatus.ReachableViaWifiNetwork;
+                    return NetworkStatus.ReachableViaWiFiNetwork;
                 }
                 else
                 {

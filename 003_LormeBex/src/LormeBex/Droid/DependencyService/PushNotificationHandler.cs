@@ -7,6 +7,8 @@ using LormeBex.Helper.Common;
 using LormeBex.Helper.DependencyInterface;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.PushNotificationHandler))]
+
 namespace LormeBex.Droid.DependencyService
 {
     [Service(Exported = false)]

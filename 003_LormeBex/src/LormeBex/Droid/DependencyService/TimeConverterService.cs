@@ -2,6 +2,8 @@ using System;
 using LormeBex.Helper.DependencyInterface;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.TimeConverterService))]
+
 namespace LormeBex.Droid.DependencyService
 {
     class TimeConverterService : ITimeConverter

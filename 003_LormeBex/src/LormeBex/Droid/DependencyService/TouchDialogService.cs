@@ -5,6 +5,8 @@ using System;
 using Android.App;
 using Android.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LormeBex.Droid.DependencyService.TouchDialogService))]
+
 namespace LormeBex.Droid.DependencyService
 {
     class TouchDialogService : IDialogService

@@ -3,9 +3,10 @@ using Android.Graphics;
 using Android.Net;
 using Android.Webkit;
 using LormeBex.Helper.CustomControl;
-using LormeBex.Helper.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(CustomWebView), typeof(LormeBex.Droid.Renderer.CustomWebViewRenderer))]
 
 namespace LormeBex.Droid.Renderer
 {

@@ -2,10 +2,11 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using LormeBex.Helper.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
+
+[assembly: ExportRenderer(typeof(LormeBex.Helper.CustomControl.MenuViewCell), typeof(LormeBex.Droid.Renderer.MenuViewCellRenderer))]
 
 namespace LormeBex.Droid.Renderer
 {
