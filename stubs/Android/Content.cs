@@ -300,3 +300,15 @@ namespace Android.Text.Method
         public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
     }
 }
+
+namespace Android
+{
+    /// <summary>The framework's own resource ids (android.R) the app names.</summary>
+    public static class Resource
+    {
+        public static class Id
+        {
+            public const int Home = 0x0102002c;
+        }
+    }
+}
