@@ -62,7 +62,7 @@ namespace Android.App
         public static void Tap(Notification notification)
         {
             if (notification.AutoCancel)
-                Remove(notifications, notification.Id);
+                Change(() => notifications.Remove(notification.Id), notifications);
             notification.ContentIntent?.Send();
         }
 
@@ -79,8 +79,6 @@ namespace Android.App
         internal static void CancelAll() => Change(notifications.Clear, notifications);
 
         internal static void Open(Intent intent) => Change(() => opened.Add(intent), opened);
-
-        static void Remove(SortedDictionary<int, Notification> list, int id) => Change(() => list.Remove(id), list);
 
         static void Change(Action change, object gate)
         {
