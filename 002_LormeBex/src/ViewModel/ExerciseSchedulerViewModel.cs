@@ -1,5 +1,4 @@
 using LormeBex.Helper.Enum;
-using LormeBex.Helper.Messages;
 using LormeBex.Model;
 using System;
 using System.Linq;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Helpers = LormeBex.Helper;
-using Analytics = LormeBex.Helper.AnalyticsHelperObject;
 using GalaSoft.MvvmLight;
 using LormeBex.Helper.DependencyInterface;
 using Torlalor.PowerCommand.MobileClient.Models;

@@ -6,7 +6,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Helpers = LormeBex.Helper;
-using Analytics = LormeBex.Helper.AnalyticsHelperObject;
 namespace LormeBex.ViewModel
 {
     /// <summary>

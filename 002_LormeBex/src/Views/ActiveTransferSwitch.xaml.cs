@@ -5,7 +5,6 @@ using LormeBex.CustomControl;
 using LormeBex.Helper.CustomControl;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.Common;
-using LormeBex.Helper.Resx;
 using LormeBex.Model;
 using LormeBex.Repository;
 using LormeBex.ViewModel;

@@ -7,7 +7,6 @@ using LormeBex.Model;
 using LormeBex.ViewModel;
 using Torlalor.PowerCommand.MobileClient.Models;
 using Xamarin.Forms.Internals;
-using LormeBex.Helper.Constants;
 using LormeBex.Helper.Common;
 using LormeBex.Helper.Enum;
 

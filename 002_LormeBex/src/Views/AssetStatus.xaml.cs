@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using LormeBex.Model;
 using LormeBex.Helper.Common;
-using LormeBex.Helper.Common.ErrorHandlingAPIResponse;
 using System.Globalization;
 using LormeBex.Repository;
 using GalaSoft.MvvmLight.Messaging;

@@ -3,8 +3,6 @@ using LormeBex.Helper.Common;
 using LormeBex.ViewModel;
 using Xamarin.Forms;
 using LormeBex.Helper.Enum;
-using LormeBex.ControlRepository;
-using LormeBex.Helper.Model;
 using LormeBex.CustomControl;
 
 namespace LormeBex.Views

@@ -6,7 +6,6 @@ using LormeBex.Helper.CustomControl;
 using LormeBex.Helper.Enum;
 using LormeBex.Model;
 using LormeBex.ViewModel;
-using Torlalor.PowerCommand.MobileClient.Core.Framework;
 using Torlalor.PowerCommand.MobileClient.Models;
 using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;

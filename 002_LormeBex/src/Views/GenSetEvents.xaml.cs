@@ -1,13 +1,9 @@
 using LormeBex.Helper.Common;
-using LormeBex.Helper.Constants;
 using LormeBex.Helper.Enum;
-using LormeBex.Helper.LanguageExtention;
-using LormeBex.Helper.LanguageMapping;
 using LormeBex.Model;
 using LormeBex.Modules.GeneratorSetAcknowledged;
 using LormeBex.Modules.GeneratorSetNotifications;
 using LormeBex.ViewModel;
-using LormeBex.Views.Common;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Linq;

@@ -10,13 +10,9 @@ using Microsoft.Practices.ServiceLocation;
 using LormeBex.Helper.ResourceData;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.DependencyInterface;
-using LormeBex.Helper.APIProcess.Cache;
-using LormeBex.Helper.APIProcess;
 using GalaSoft.MvvmLight.Messaging;
 using System.Collections.Concurrent;
-using LormeBex.AppMessages;
 using GalaSoft.MvvmLight;
-using LormeBex.Resources;
 
 namespace LormeBex.Helper.Common
 {

@@ -1,7 +1,6 @@
 using LormeBex.Helper.Common;
 using LormeBex.Helper.Enum;
 using LormeBex.Repository;
-using LormeBex.Resx;
 using LormeBex.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using LormeBex.DataService.Common;
 using LormeBex.Helper.Common;
 using LormeBex.Model;
 using GalaSoft.MvvmLight.Messaging;

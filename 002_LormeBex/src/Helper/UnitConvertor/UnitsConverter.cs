@@ -3,7 +3,6 @@ using LormeBex.ViewModel;
 using Xamarin.Essentials;
 using System.Globalization;
 
-using Cirrus.Interface;
 using LormeBex.Helper.Enum;
 using LormeBex.Model;
 

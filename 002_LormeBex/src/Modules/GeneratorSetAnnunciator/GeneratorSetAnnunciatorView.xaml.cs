@@ -2,7 +2,6 @@ using LormeBex.Helper.Common;
 using LormeBex.Helper.CustomControl;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.ResourceData;
-using LormeBex.Wrapper;
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;

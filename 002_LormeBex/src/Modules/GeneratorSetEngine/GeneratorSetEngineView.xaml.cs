@@ -4,7 +4,6 @@ using LormeBex.Helper.DependencyInterface;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.ResourceData;
 using LormeBex.Model;
-using LormeBex.Modules.GeneratorSetInfo;
 using LormeBex.Modules.GeneratorSetNotifications;
 using GalaSoft.MvvmLight.Messaging;
 using System;

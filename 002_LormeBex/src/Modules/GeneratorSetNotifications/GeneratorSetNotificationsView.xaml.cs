@@ -12,7 +12,6 @@ namespace LormeBex.Modules.GeneratorSetNotifications
     using LormeBex.Helper.ResourceData;
     using LormeBex.Helper.Enum;
     using System.Linq;
-    using LormeBex.Helper.ServiceReference;
     using Xamarin.Forms.PlatformConfiguration;
     using Torlalor.PowerCommand.MobileClient.Models;
     using Torlalor.PowerCommand.MobileClient.Clients;

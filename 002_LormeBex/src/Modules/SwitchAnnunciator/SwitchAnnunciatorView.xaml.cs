@@ -1,7 +1,6 @@
 using LormeBex.Helper.CustomControl;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.ResourceData;
-using LormeBex.Helper.TemplateSelectors;
 using LormeBex.Helper.Common;
 using LormeBex.Helper;
 using System;

@@ -1,14 +1,11 @@
 using System;
 using LormeBex.Helper.Common;
 using LormeBex.Helper.Enum;
-using LormeBex.Helper.EventArgsData;
 using LormeBex.Helper.ResourceData;
-using LormeBex.Messages;
 using LormeBex.Modules.ATS_Data;
 using LormeBex.Modules.DMC1000Data;
 using Torlalor.PowerCommand.MobileClient.Clients;
 using Torlalor.PowerCommand.MobileClient.Models;
-using Torlalor.PowerCommand.MobileClient.Util;
 using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
