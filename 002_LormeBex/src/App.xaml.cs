@@ -600,7 +600,7 @@ namespace LormeBex
         {
             switch (env)
             {
-                case APIEnvironment.Staging:
+                case APIEnvironment.QA:
                     GoogleTrackerID = "<GOOGLE_TRACKER_ID_STAGING>";
                     GCMClientID = "<GCM_CLIENT_ID_STAGING>";
                     break;

@@ -1,6 +1,5 @@
 using LormeBex.ViewModel;
 using LormeBex.ViewModels;
-using Microsoft.Practices.ServiceLocation;
 using GalaSoft.MvvmLight.Ioc;
 
 namespace LormeBex
@@ -12,9 +11,6 @@ namespace LormeBex
     {
         static ViewModelLocator()
         {
-            // The provider must be set before any GetInstance call, so the static constructor does
-            // it first, ahead of the registrations.
-            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
             // SimpleIoc registrations made without a factory hand back the same instance on every
             // GetInstance call.
             SimpleIoc.Default.Register<LoginPageViewModel>();
@@ -26,9 +22,7 @@ namespace LormeBex
         {
             get
             {
-                // Each getter resolves through ServiceLocator.Current, which the static
-                // constructor points at SimpleIoc.Default.
-                return ServiceLocator.Current.GetInstance<LoginPageViewModel>();
+                return SimpleIoc.Default.GetInstance<LoginPageViewModel>();
             }
         }
 
@@ -36,7 +30,7 @@ namespace LormeBex
         {
             get
             {
-                return ServiceLocator.Current.GetInstance<UnitConverterViewModel>();
+                return SimpleIoc.Default.GetInstance<UnitConverterViewModel>();
             }
         }
 
@@ -44,7 +38,7 @@ namespace LormeBex
         {
             get
             {
-                return ServiceLocator.Current.GetInstance<UnitsOfMeasureViewModel>();
+                return SimpleIoc.Default.GetInstance<UnitsOfMeasureViewModel>();
             }
         }
 

@@ -33,7 +33,7 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
         /// Same shape as the profile check but against a site id; the values are still
         /// AccountPermissions, not SitePermissions.
         /// </summary>
-        public virtual async Task<bool> CheckPermissionAsync(Guid id, AccountPermissions[] permission)
+        public virtual async Task<bool> CheckPermissionAsync(Guid id, params AccountPermissions[] permission)
         {
             var response = await HttpClient.PostAsJsonAsync($"api/dashboard/v1/mobile/Sites/CheckPermission?id={EncodeParam(id)}", permission);
             await this.EnsureSuccessAsync(response);

@@ -44,6 +44,7 @@ namespace Torlalor.PowerCommand.MobileClient.Models
         CanManageOTASoftware = 70,
         CanManageDevices = 75,
         CanAccessDistributorPortal = 80,
-        CanAccessManagementPortal = 85
+        CanAccessManagementPortal = 85,
+        CirrusSensorAccess = 90
     }
 }

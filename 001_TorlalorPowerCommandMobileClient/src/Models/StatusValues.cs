@@ -21,6 +21,7 @@ namespace Torlalor.PowerCommand.MobileClient.Models
         Biweekly,
         Monthly,
         Yearly,
+        MULTIPART
     }
 
     /// <summary>

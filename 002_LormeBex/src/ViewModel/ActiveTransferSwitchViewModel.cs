@@ -519,7 +519,7 @@ namespace LormeBex.ViewModel
         {
             // An asset kind that is neither ATS nor MasterControl leaves DataType1 to DataType5
             // null.
-            if (assetKind == ACMP.Models.AssetKind.ATS)
+            if (assetKind == ACMP.Models.AssetKind.TransferSwitch)
             {
                 AssetType = Helper.Enum.AssetType.ATS;
                 DataType1 = Helper.Common.GetResourceData.GetResourceValueFromAppData("ActiveTransferSwitch_LoadData");
@@ -661,7 +661,7 @@ namespace LormeBex.ViewModel
             {
                 // A 401 does not show the error banner, but it is still logged and sent to
                 // analytics.
-                if (wae.StatusCode != 401)
+                if ((int)wae.StatusCode != 401)
                 {
                     //Update UI for error scenario
                     ErrorHeader = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ErrorHeader");
@@ -774,7 +774,7 @@ namespace LormeBex.ViewModel
             }
             catch (ACMP.Models.WebApiProxyResponseException wae)
             {
-                if (wae.StatusCode != 401)
+                if ((int)wae.StatusCode != 401)
                 {
                     ErrorHeader = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ErrorHeader");
                     ErrorText = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ErrorText");
@@ -1060,7 +1060,7 @@ namespace LormeBex.ViewModel
             }
             catch (ACMP.Models.WebApiProxyResponseException wae)
             {
-                if (wae.StatusCode != 401)
+                if ((int)wae.StatusCode != 401)
                 {
                     ErrorHeader = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ErrorHeader");
                     ErrorText = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ErrorText");
@@ -1171,12 +1171,7 @@ namespace LormeBex.ViewModel
                 case ACMP.Models.OperationalStatus.Warning:
                     StatusIcon = "WarningStatusIcon.png";
                     break;
-                case ACMP.Models.OperationalStatus.Overridden:
-                case ACMP.Models.OperationalStatus.Derate:
-                case ACMP.Models.OperationalStatus.ReadyToStart:
-                case ACMP.Models.OperationalStatus.ShutdownImminent:
-                    break;
-                case ACMP.Models.OperationalStatus.FaultShutdown:
+                case ACMP.Models.OperationalStatus.Fault:
                     StatusIcon = "FaultShutdownIcon.png";
                     break;
                 case ACMP.Models.OperationalStatus.Normal:

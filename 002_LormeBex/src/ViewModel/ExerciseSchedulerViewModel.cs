@@ -431,12 +431,12 @@ namespace LormeBex.ViewModel
                     // Starting requires all of these: the asset is reachable and its status is not
                     // None, the start command is enabled, remote mode is "1", the fault type is
                     // not "4", and standby mode is "1".
-                    isScheduleEnabled = (asset.Status != OperationalStatus.Unreachable && asset.Status != OperationalStatus.None && commandsList.Where(d => d.CommandString.Equals("startexercise", StringComparison.OrdinalIgnoreCase) && d.IsEnabled).Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isremoteenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any() ? GetPropertyValueAsString(asset, "faulttype") != "4" : false) && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isstandbyenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any();
+                    isScheduleEnabled = (asset.Status != OperationalStatus.Offline && asset.Status != OperationalStatus.Unknown && commandsList.Where(d => d.CommandString.Equals("startexercise", StringComparison.OrdinalIgnoreCase) && d.IsEnabled).Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isremoteenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any() ? GetPropertyValueAsString(asset, "faulttype") != "4" : false) && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isstandbyenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any();
                 }
                 else
                 {
                     ArrowExerciseText = Helper.Common.GetResourceData.GetResourceValueFromAppData("Stop_Exercise");
-                    isScheduleEnabled = asset.Status != OperationalStatus.Unreachable && asset.Status != OperationalStatus.None && commandsList.Where(d => d.CommandString.Equals("stopexercise", StringComparison.OrdinalIgnoreCase) && d.IsEnabled).Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isremoteenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isstandbyenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any();
+                    isScheduleEnabled = asset.Status != OperationalStatus.Offline && asset.Status != OperationalStatus.Unknown && commandsList.Where(d => d.CommandString.Equals("stopexercise", StringComparison.OrdinalIgnoreCase) && d.IsEnabled).Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isremoteenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isstandbyenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any();
                 }
 
                 // Editing the schedule also requires the set-schedule command to be available and
@@ -450,7 +450,7 @@ namespace LormeBex.ViewModel
                 var TimeEnd = DateTime.Now.Ticks;
                 // The load time is reported in whole seconds. The cast to long drops the fraction,
                 // so for example 2.9 s is sent as 2.
-                App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_EXERCISE_SCHEDULE__ARROW, (long)(new TimeSpan(TimeEnd - TimeStart).TotalSeconds), TimingVariable.DATA_LOAD, TimingLabel.EXERCISE_SCHEDULE__ARROW);
+                App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_EXERCISE_SCHEDULER, (long)(new TimeSpan(TimeEnd - TimeStart).TotalSeconds), TimingVariable.DATA_LOAD, TimingLabel.EXERCISE_SCHEDULE__ARROW);
             }
             catch (WebApiProxyResponseException e)
             {
@@ -674,9 +674,9 @@ namespace LormeBex.ViewModel
 
                 var assetDetails = await App.User.Assets.GetDetailAsync(AssetId);
 
-                // This relies on the order of OperationalStatus: only statuses above Unreachable
+                // This relies on the order of OperationalStatus: only statuses above Offline
                 // count as online.
-                if (assetDetails.Status > OperationalStatus.Unreachable)
+                if (assetDetails.Status > OperationalStatus.Offline)
                 {
                     gensetStatus = true;
                 }
@@ -814,7 +814,7 @@ namespace LormeBex.ViewModel
             // loop stops at the last step not later than now, and one more step gives the next
             // run. Example, weekly: start on day 1, now day 16. The loop leaves day 15, so the
             // result is day 22.
-            if (reccurenceInterval == ScheduledEventInterval.WEEKLY)
+            if (reccurenceInterval == ScheduledEventInterval.Weekly)
             {
                 if (DateTime.Now <= startDate)
                 {
@@ -835,7 +835,7 @@ namespace LormeBex.ViewModel
                 }
                 return Helper.Common.GetResourceData.GetResourceValueFromAppData("ScheduleDate") + " " + generatedDate.ToString("MMMM dd, yyyy hh:mm tt");
             }
-            else if (reccurenceInterval == ScheduledEventInterval.MONTHLY)
+            else if (reccurenceInterval == ScheduledEventInterval.Monthly)
             {
                 if (DateTime.Now <= startDate)
                 {
@@ -857,7 +857,7 @@ namespace LormeBex.ViewModel
                 }
                 return Helper.Common.GetResourceData.GetResourceValueFromAppData("ScheduleDate") + " " + generatedDate.ToString("MMMM dd, yyyy hh:mm tt");
             }
-            else if (reccurenceInterval == ScheduledEventInterval.YEARLY)
+            else if (reccurenceInterval == ScheduledEventInterval.Yearly)
             {
                 if (DateTime.Now <= startDate)
                 {
@@ -878,7 +878,7 @@ namespace LormeBex.ViewModel
                 }
                 return Helper.Common.GetResourceData.GetResourceValueFromAppData("ScheduleDate") + " " + generatedDate.ToString("MMMM dd, yyyy hh:mm tt");
             }
-            else if (reccurenceInterval == ScheduledEventInterval.DAILY)
+            else if (reccurenceInterval == ScheduledEventInterval.Daily)
             {
                 if (DateTime.Now <= startDate)
                 {
@@ -898,7 +898,7 @@ namespace LormeBex.ViewModel
                 }
                 return Helper.Common.GetResourceData.GetResourceValueFromAppData("ScheduleDate") + " " + generatedDate.ToString("MMMM dd, yyyy hh:mm tt");
             }
-            else if (reccurenceInterval == ScheduledEventInterval.FORTNIGHTLY)
+            else if (reccurenceInterval == ScheduledEventInterval.Biweekly)
             {
                 if (DateTime.Now <= startDate)
                 {
@@ -960,7 +960,7 @@ namespace LormeBex.ViewModel
                 var result = await App.User.Assets.PutExerciseScheduleAsync(AssetId, assertExerciseSchedule);                                                        //calling web service function
                 var resultType = result.Type;
                 IDialogService Service = DependencyService.Get<IDialogService>();
-                if (resultType == AssetExerciseScheduleResultType.SCHEDULED)
+                if (resultType == AssetExerciseScheduleResultType.OK)
                 {
                     var exerciseScheduleMsg = getExerciseScheduleMessage(schedule.StartDate, schedule.EndDate, schedule.Interval);
                     exerciseScheduleMessage = exerciseScheduleMsg;
@@ -970,7 +970,7 @@ namespace LormeBex.ViewModel
                     IsSaveEnabled = false;
                     App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_EXERCISE_SCHEDULE_SAVE, EventActions.SUCCESS);
                 }
-                else if (resultType == AssetExerciseScheduleResultType.SCHEDULED_TOO_SOON_FOR_ENDDATE)
+                else if (resultType == AssetExerciseScheduleResultType.StartDateInPast)
                 {
                     Service.ShowMessage(Helper.Common.GetResourceData.GetResourceValueFromAppData("StartDateAlert"), Helper.Common.GetResourceData.GetResourceValueFromAppData("Info"));
                     IsSaveEnabled = false;

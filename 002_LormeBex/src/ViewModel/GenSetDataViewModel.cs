@@ -1655,7 +1655,7 @@ namespace LormeBex.ViewModel
             // Gets and Sets the Generator Status Value and icon
             switch (gensetDetail.Status)
             {
-                case OperationalStatus.CriticalError:
+                case OperationalStatus.Fault:
                     GenSetStatusIcon = "FaultShutdownIcon.png";
                     break;
 

@@ -30,7 +30,7 @@ namespace LormeBex.ViewModel
 
         string _environment = App.TargetEnv.ToString();
 
-        bool _isNotProduction = App.TargetEnv != TargetEnvironment.Production;
+        bool _isNotProduction = App.TargetEnv != Torlalor.PowerCommand.MobileClient.APIEnvironment.Production;
 
         public LoginPageViewModel()
         {

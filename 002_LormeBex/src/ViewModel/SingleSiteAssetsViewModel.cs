@@ -13,6 +13,7 @@ namespace LormeBex.ViewModel
     using LormeBex.Helper.DependencyInterface;
     using LormeBex.Helper.Enum;
     using LormeBex.Helper.ResourceData;
+    using ResourceData = LormeBex.Helper.ResourceData;
     using LormeBex.Model;
     using LormeBex.Repository;
 
@@ -774,7 +775,7 @@ namespace LormeBex.ViewModel
                         long TimeEnd = DateTime.Now.Ticks;
                         // Ticks are converted to whole seconds, and the fraction is truncated. A
                         // load under 1 second is reported as 0.
-                        App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_SINGLE_SITE_NEW_COUNT, (long)(new TimeSpan(TimeEnd - TimeStart)).TotalSeconds, TimingVariable.PROCESSING, TimingLabel.SINGLE_SITE_NEW_COUNT);
+                        App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_SINGLE_SITE_DETAILS, (long)(new TimeSpan(TimeEnd - TimeStart)).TotalSeconds, TimingVariable.PROCESSING, TimingLabel.SINGLE_SITE_NEW_COUNT);
                         return "(" + this.NewCount + ")";
                     }
 
@@ -791,7 +792,7 @@ namespace LormeBex.ViewModel
                 }
 
                 long TimeEnd1 = DateTime.Now.Ticks;
-                App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_SINGLE_SITE_NEW_COUNT, (long)(new TimeSpan(TimeEnd1 - TimeStart)).TotalSeconds, TimingVariable.PROCESSING, TimingLabel.SINGLE_SITE_ACK_COUNT);
+                App.DataAnalyticsServiceHandle.SendTimings(ScreenTags.SCR_SINGLE_SITE_DETAILS, (long)(new TimeSpan(TimeEnd1 - TimeStart)).TotalSeconds, TimingVariable.PROCESSING, TimingLabel.SINGLE_SITE_ACK_COUNT);
                 this.UpdateCountTime = string.Format(ResourceData.AppData.ResourceManager.GetString("Updated_at", new CultureInfo(App.LanguagePreference)) + "{0:hh:mm:ss tt}", DateTime.Now);
                 return null;
             }
@@ -1029,10 +1030,10 @@ namespace LormeBex.ViewModel
                     // This check runs last so that an offline or unknown asset replaces every
                     // telemetry-derived text and icon. Unavailable shows "Offline" with the arrow
                     // icon. Unknown shows "UnKnown" with the generic icon.
-                    if(asset.Status==OperationalStatus.unavailable||asset.Status==OperationalStatus.unknown){ 
+                    if(asset.Status==OperationalStatus.Offline||asset.Status==OperationalStatus.Unknown){ 
                         string localizedString = GetResourceData.GetResourceValueFromAppData("UnKnown");
                         string assetUnknownIcon = "UnknownStatusIcon.png";
-                        if (asset.Status == OperationalStatus.unavailable)
+                        if (asset.Status == OperationalStatus.Offline)
                         {
                             localizedString =GetResourceData.GetResourceValueFromAppData("Offline");
                             assetUnknownIcon = "arrow_unknown_asset_icon.png";
@@ -1191,37 +1192,32 @@ namespace LormeBex.ViewModel
         /// <param name="singleSiteAsset">singleSiteAsset parameter</param>
         private static void GetAssetStatus(AssetDetailModel asset, SingleAssetDetails singleSiteAsset)
         {
-            // atRisk, fault, remindMe and information leave the icon that was set earlier. For a
+            // Other statuses leave the icon that was set earlier. For a
             // genset this may be none.
             switch (asset.Status)
             {
-                case OperationalStatus.invalid:
+                case OperationalStatus.Fault:
                     singleSiteAsset.StatusIcon = "FaultShutdownIcon.png";
                     break;
-                case OperationalStatus.ok:
+                case OperationalStatus.Normal:
                     singleSiteAsset.StatusIcon = "NoFaultStatusIcon.png";
                     break;
-                case OperationalStatus.unavailable:
+                case OperationalStatus.Offline:
                     singleSiteAsset.ActualStatus = ResourceData.AppData.ResourceManager.GetString("Offline", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.StatusIcon = "arrow_unknown_asset_icon.png";
                     singleSiteAsset.Status = ResourceData.AppData.ResourceManager.GetString("Offline", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.ControlState = ResourceData.AppData.ResourceManager.GetString("Offline", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.ControlStateIcon = "arrow_unknown_asset_icon.png";
                     break;
-                case OperationalStatus.unknown:
+                case OperationalStatus.Unknown:
                     singleSiteAsset.ActualStatus = ResourceData.AppData.ResourceManager.GetString("UnKnown", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.StatusIcon = "UnknownStatusIcon.png";
                     singleSiteAsset.ControlState = ResourceData.AppData.ResourceManager.GetString("UnKnown", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.Status = ResourceData.AppData.ResourceManager.GetString("UnKnown", new CultureInfo(App.LanguagePreference));
                     singleSiteAsset.ControlStateIcon = "UnknownStatusIcon.png";
                     break;
-                case OperationalStatus.degraded:
+                case OperationalStatus.Warning:
                     singleSiteAsset.StatusIcon = "WarningStatusIcon.png";
-                    break;
-                case OperationalStatus.atRisk:
-                case OperationalStatus.fault:
-                case OperationalStatus.remindMe:
-                case OperationalStatus.information:
                     break;
             }
         }

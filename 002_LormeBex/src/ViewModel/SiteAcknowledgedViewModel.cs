@@ -15,6 +15,7 @@ using System.Linq;
 using LormeBex.Repository;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.ResourceData;
+using ResourceData = LormeBex.Helper.ResourceData;
 using System.Globalization;
 
 namespace LormeBex.ViewModel
@@ -140,20 +141,20 @@ namespace LormeBex.ViewModel
                     objcNotification.StatusText = !string.IsNullOrEmpty(singleEvent.Message) && singleEvent.Message.Length > 160 ? singleEvent.Message.Remove(160) : singleEvent.Message;
                     objcNotification.SourceId = singleEvent.SourceId;
 
-                    // Critical and Shutdown share one icon; a severity not listed here leaves
+                    // Error and Fault share one icon; a severity not listed here leaves
                     // StatusIcon unset.
                     switch (singleEvent.Severity)
                     {
-                        case Severity.Critical: objcNotification.StatusIcon = "FaultShutdownIcon.png";
+                        case Severity.Error: objcNotification.StatusIcon = "FaultShutdownIcon.png";
                             break;
-                        case Severity.Shutdown: objcNotification.StatusIcon = "FaultShutdownIcon.png";
+                        case Severity.Fault: objcNotification.StatusIcon = "FaultShutdownIcon.png";
                             break;
                         case Severity.Information:
                             {
                                 objcNotification.StatusIcon = "InformationalIcon.png";
                                 break;
                             }
-                        case Severity.Okay:
+                        case Severity.Normal:
                             {
                                 objcNotification.StatusIcon = "NoFaultIcon.png";
                                 break;

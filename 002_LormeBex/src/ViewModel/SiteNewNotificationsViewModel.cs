@@ -376,20 +376,20 @@ namespace LormeBex.ViewModel
                     // empty messages pass through unchanged.
                     notification.StatusText = (!string.IsNullOrEmpty(singleEvent.Message) && singleEvent.Message.Length > 160) ? singleEvent.Message.Remove(160) : singleEvent.Message;
                     notification.SourceId = singleEvent.SourceId;
-                    // FaultShutdown and Fatal share one icon; any other severity leaves StatusIcon
+                    // Fault and Error share one icon; any other severity leaves StatusIcon
                     // unset.
                     switch (singleEvent.Severity)
                     {
-                        case Severity.FaultShutdown:
+                        case Severity.Fault:
                             notification.StatusIcon = "FaultShutdownIcon.png";
                             break;
-                        case Severity.Fatal:
+                        case Severity.Error:
                             notification.StatusIcon = "FaultShutdownIcon.png";
                             break;
                         case Severity.Information:
                             notification.StatusIcon = "InformationalIcon.png";
                             break;
-                        case Severity.NoFault:
+                        case Severity.Normal:
                             notification.StatusIcon = "NoFaultIcon.png";
                             break;
                         case Severity.Warning:

@@ -207,7 +207,7 @@ namespace LormeBex.ViewModel
                                 tag = ScreenTags.SCR_LIST_FAULTS;
                                 timeTag = TimingLabel.FAULT_PAGE_DETAILS;
                                 sites = from r in sitesData.SelectMany(x => x.Sites)
-                                        where r.Status.ToString().Equals(OperationalStatus.Faulted.ToString())
+                                        where r.Status.ToString().Equals(OperationalStatus.Fault.ToString())
                                         select r;
                                  break;
                              case PageIdentifier.WarningPage:
@@ -217,12 +217,12 @@ namespace LormeBex.ViewModel
                                         where r.Status.ToString().Equals("Warning")
                                         select r;
                                  break;
-                             // Both Unhealthy and Unknown sites are shown on the offline page.
+                             // Both Offline and Unknown sites are shown on the offline page.
                              case PageIdentifier.OfflinePage:
                                 tag = ScreenTags.SCR_LIST_OFFLINE;
                                 timeTag = TimingLabel.OFFLINE_PAGE_DETAILS;
                                 sites = from r in sitesData.SelectMany(x => x.Sites)
-                                        where r.Status.ToString().Equals(OperationalStatus.Unhealthy.ToString()) ||
+                                        where r.Status.ToString().Equals(OperationalStatus.Offline.ToString()) ||
                                                  r.Status.ToString().Equals(OperationalStatus.Unknown.ToString())
                                         select r;
                                  break;

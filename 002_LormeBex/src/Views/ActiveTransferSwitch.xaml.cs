@@ -123,9 +123,9 @@ namespace LormeBex.Views
             var service = DependencyService.Get<IDialogService>();
             // The coach mark popup appears only when the stored flag is set and the asset kind is
             // not ATS.
-            if (res.Value && assetDetails.AssetKind != AssetKind.ATS)
+            if (res.Value && assetDetails.AssetKind != AssetKind.TransferSwitch)
             {
-                service.ShowPopup(PopupType.Transfer_Screen_CoachMark);
+                service.ShowPopup((int)PopupType.Transfer_Screen_CoachMark);
             }
 
             InitializeComponent();

@@ -22,7 +22,7 @@ namespace LormeBex.Views
         /// Constants.LanguageListArray; both arrays must keep the same order and length, or the
         /// button shows the wrong name or indexing fails.
         /// </summary>
-        private string[] languageArray = { "English", "Português", "Español", "zh-Hans", "Français", "български",
+        private string[] languageArray = { "English", "Español", "Français", "Português", "zh-Hans", "български",
             "Hrvatski", "čeština", "dansk", "Nederlands", "Eestlane", "Suomalainen",
             "Deutsche", "Ελληνικά", "Magyar", "Gaeilge", "Italiano", "Latvietis", "lietuvis",
             "Malti", "Polskie", "Português PT", "Romeno", "Slovák", "Slovenščina", "Español ES",
@@ -86,7 +86,7 @@ namespace LormeBex.Views
                     return Constants.DevWebUrl;
                 case Torlalor.PowerCommand.MobileClient.APIEnvironment.QA:
                     return Constants.QaWebUrl;
-                case Torlalor.PowerCommand.MobileClient.APIEnvironment.Prod:
+                case Torlalor.PowerCommand.MobileClient.APIEnvironment.Production:
                     return Constants.ProdWebUrl;
                 default:
                     return Constants.ProdWebUrl;

@@ -401,14 +401,14 @@ namespace LormeBex.Views
                 long TimeStart = DateTime.Now.Ticks;
                 var helper = new SitesHelper();
                 var SiteRecords = await helper.GetAllSiteRecords();
-                // Statuses are compared by their names as text. OK counts as no fault, Shutdown
+                // Statuses are compared by their names as text. Normal counts as no fault, Fault
                 // counts as fault, and both Offline and Unknown count as offline; any other status
                 // is in none of the four totals.
-                NofaultCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.OK.ToString()).Count();
+                NofaultCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Normal.ToString()).Count();
 
                 WarningCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Warning.ToString()).Count();
 
-                ShutdownCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Shutdown.ToString()).Count();
+                ShutdownCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Fault.ToString()).Count();
 
                 OfflineCount = SiteRecords.SelectMany(x => x.Sites).Where(x => x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Offline.ToString() || x.Status.ToString() == Torlalor.PowerCommand.MobileClient.Models.OperationalStatus.Unknown.ToString()).Count();
                 // The count is shown in brackets, for example 5 becomes "(5)". The header

@@ -103,7 +103,7 @@ namespace LormeBex.Views
             {
                 if (App.PropertyModel.Get(PropertyEnum.IsWelcomePageVisible).Value)
                 {
-                    Xamarin.Forms.DependencyService.Get<LormeBex.CustomControl.IDialogService>().ShowPopup((int)Popup.WelcomeView);
+                    Xamarin.Forms.DependencyService.Get<LormeBex.CustomControl.IDialogService>().ShowPopup((int)PopupType.WelcomeView);
                     App.IsCoachMarkVisibleOnSignOut = true;
                 }
             }
@@ -130,7 +130,7 @@ namespace LormeBex.Views
             {
                 if (App.PropertyModel.Get(PropertyEnum.IsWelcomePageVisible).Value)
                 {
-                    Xamarin.Forms.DependencyService.Get<LormeBex.CustomControl.IDialogService>().ShowPopup((int)Popup.WelcomeView);
+                    Xamarin.Forms.DependencyService.Get<LormeBex.CustomControl.IDialogService>().ShowPopup((int)PopupType.WelcomeView);
                     App.IsCoachMarkVisibleOnSignOut = true;
                 }
             }

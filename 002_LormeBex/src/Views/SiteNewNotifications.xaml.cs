@@ -62,7 +62,7 @@ namespace LormeBex.Views
             menuControl.PageName = Helper.Enum.PageIdentifier.SiteNewNotificationsPage;
             if (App.PropertyModel.Get(Repository.PropertyEnum.IsMarkAsViewedCoachMarkPageVisible).Value)
             {
-                DependencyService.Get<CustomControl.IDialogService>().ShowPopup(Helper.Enum.CoachMarksModel.SwipeToMarkAckCoachMark);
+                DependencyService.Get<CustomControl.IDialogService>().ShowPopup((int)Helper.Enum.PopupType.SwipeToMarkAckCoachMark);
             }
             viewModel = new SiteNewNotificationsViewModel(SiteId, siteName);
             BindingContext = viewModel;
@@ -99,7 +99,7 @@ namespace LormeBex.Views
         {
             try
             {
-                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, new[] { global::Torlalor.PowerCommand.MobileClient.Models.AccountPermissions.AcknowledgeNotifications });
+                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, new[] { global::Torlalor.PowerCommand.MobileClient.Models.AccountPermissions.CanManageEvents });
             }
             catch (Exception)
             {

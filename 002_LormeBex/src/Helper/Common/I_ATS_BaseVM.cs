@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using LormeBex.CustomControl;
 using Torlalor.PowerCommand.MobileClient.Models;
 using Torlalor.PowerCommand.MobileClient;
-using Microsoft.Practices.ServiceLocation;
 using LormeBex.Helper.ResourceData;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.DependencyInterface;

@@ -1,6 +1,5 @@
 using Torlalor.PowerCommand.MobileClient;
 using LormeBex.Helper.Enum;
-using Microsoft.Experimental.IdentityModel.Clients.ActiveDirectory;
 using System.Threading.Tasks;
 
 namespace LormeBex.Helper.DependencyInterface

@@ -10,7 +10,7 @@ namespace LormeBex.Helper.DependencyInterface
     {
         int NotificationId { get; set; }
         string RegistrationToken { get; set; }
-        void RegisterNotification(Action<object> callback);
-        void UnRegisterNotification(Action<object> callback);
+        void RegisterNotification(Action<object> callback = null);
+        void UnRegisterNotification(Action<object> callback = null);
     }
 }

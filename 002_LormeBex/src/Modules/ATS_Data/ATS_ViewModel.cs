@@ -12,6 +12,7 @@ using LormeBex.Helper.Common;
 using LormeBex.Helper.DependencyInterface;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.ResourceData;
+using ResourceData = LormeBex.Helper.ResourceData;
 using LormeBex.Model;
 using LormeBex.Repository;
 using Torlalor.PowerCommand.MobileClient.Clients;
@@ -483,7 +484,7 @@ namespace LormeBex.Modules.ATS_Data
                 // decides. A pushed model has only LastTelemetry set, so its Status is never
                 // consulted here. In the offline case all seven rows are still added, each with
                 // placeholders, so the table keeps a fixed shape.
-                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Faulted)))
+                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Fault)))
                 {
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLL", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLN", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
@@ -622,7 +623,7 @@ namespace LormeBex.Modules.ATS_Data
                 // faulted switch shows the inactive image on every lamp even when telemetry
                 // exists. This branch covers all records, not just this category, so the second
                 // call repeats the same result.
-                if ((SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Faulted || details.Status == OperationalStatus.Offline)))
+                if ((SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Fault || details.Status == OperationalStatus.Offline)))
                 {
                     foreach (var item in records)
                     {
@@ -697,7 +698,7 @@ namespace LormeBex.Modules.ATS_Data
                 ObservableCollection<DataAlternatorItemDetail> records = new ObservableCollection<DataAlternatorItemDetail>();
                 // Same offline rule as the load table. Source 1 shows three rows: line-to-line
                 // voltage, line-to-neutral voltage and frequency.
-                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Faulted)))
+                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Fault)))
                 {
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLL", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLN", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
@@ -774,7 +775,7 @@ namespace LormeBex.Modules.ATS_Data
             ObservableCollection<DataAlternatorItemDetail> records = new ObservableCollection<DataAlternatorItemDetail>();
             try
             {
-                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Faulted)))
+                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Fault)))
                 {
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLL", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
                     records.Add(new DataAlternatorItemDetail { AlternatorValue = ResourceData.TransferSwitchData.ResourceManager.GetString("VoltageLN", new CultureInfo(App.LanguagePreference)), AlternatorL1Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL2Value = ResourceData.TransferSwitchData.EmptyString, AlternatorL3Value = ResourceData.TransferSwitchData.EmptyString });
@@ -864,7 +865,7 @@ namespace LormeBex.Modules.ATS_Data
                 }
                 // Same offline rule as the reading tables. All four status rows are still added
                 // with placeholders, so the list length stays at four.
-                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Faulted)))
+                if (details.LastTelemetry == null || (SignalRData != null && SignalRData.IsOnline == false) || (SignalRData == null && (details.Status == OperationalStatus.Offline || details.Status == OperationalStatus.Fault)))
                 {
                     records.Add(new AssetDataEngineItemDetail { AssetsName = GetResourceData.GetResourceValueFromTransferSwitchData("Source1Availability"), AssetsValue = ResourceData.TransferSwitchData.EmptyString });
                     records.Add(new AssetDataEngineItemDetail { AssetsName = GetResourceData.GetResourceValueFromTransferSwitchData("Source1Connected"), AssetsValue = ResourceData.TransferSwitchData.EmptyString });

@@ -229,15 +229,15 @@ namespace LormeBex.Modules.GeneratorSetAcknowledged
                     notificationItemDetail.SourceId = item.SourceId;
                     switch (item.Severity)
                     {
-                        case Severity.Shutdown:
-                            // Shutdown and Alarm share the same icon. Any severity not listed here
+                        case Severity.Fault:
+                            // Fault and Error share the same icon. Any severity not listed here
                             // leaves StatusIcon unset.
                             notificationItemDetail.StatusIcon = "FaultShutdownIcon.png";
                             break;
-                        case Severity.Alarm:
+                        case Severity.Error:
                             notificationItemDetail.StatusIcon = "FaultShutdownIcon.png";
                             break;
-                        case Severity.Info:
+                        case Severity.Information:
                             notificationItemDetail.StatusIcon = "InformationalIcon.png";
                             break;
                         case Severity.Normal:

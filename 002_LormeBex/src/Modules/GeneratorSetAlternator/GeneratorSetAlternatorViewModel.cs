@@ -80,7 +80,7 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                 // stays fixed.
                 if ((Datalist.LastTelemetry == null) || ((SignalRData != null) &&
                     (!SignalRData.IsOnline)) || ((SignalRData == null) &&
-                    ((Datalist.Status == OperationalStatus.Off) || (Datalist.Status == OperationalStatus.NoDetail))))
+                    ((Datalist.Status == OperationalStatus.Offline) || (Datalist.Status == OperationalStatus.Unknown))))
                 {
                     assetAlternatorList.Add(new
                         DataAlternatorItemDetail()

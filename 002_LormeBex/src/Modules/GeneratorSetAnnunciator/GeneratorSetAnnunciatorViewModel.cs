@@ -540,8 +540,8 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
             // either offline case every indicator, in both categories, is shown inactive.
             if ((SignalRData != null && !SignalRData.IsOnline) ||
                 (SignalRData == null &&
-                 (details.Status == OperationalStatus.GatewayOffline ||
-                  details.Status == OperationalStatus.DeviceOffline)))
+                 (details.Status == OperationalStatus.Offline ||
+                  details.Status == OperationalStatus.Unknown)))
             {
                 foreach (var item in _annunciatorLocalList)
                 {

@@ -210,7 +210,7 @@ namespace LormeBex.Modules.GeneratorSetEngine
 				// reporting. The view keeps the same row order and count either way. For live data
 				// the status check uses IsOnline only, because assetDetailRecords stays a fresh
 				// empty model when SignalRData is given.
-				if (assetTelemetry == null || ((SignalRData != null && !SignalRData.IsOnline) || (SignalRData == null && (assetDetailRecords.Status == OperationalStatus.NotInstalled || assetDetailRecords.Status == OperationalStatus.NotReporting))))
+				if (assetTelemetry == null || ((SignalRData != null && !SignalRData.IsOnline) || (SignalRData == null && (assetDetailRecords.Status == OperationalStatus.Unknown || assetDetailRecords.Status == OperationalStatus.Offline))))
 				{
 					imperialRecords.Add(new AssetDataEngineItemDetail { AssetsName = GetResourceData.GetResourceValueFromGenSetData("BatteryVoltage"), AssetsValue = ResourceData.GenSetData.EmptyString });
 					imperialRecords.Add(new AssetDataEngineItemDetail { AssetsName = GetResourceData.GetResourceValueFromGenSetData("AverageEngineSpeed"), AssetsValue = ResourceData.GenSetData.EmptyString });

@@ -101,7 +101,7 @@ namespace LormeBex.Modules.GeneratorSetNotifications
             {
                 // A failed permission check shows the connection message and leaves IsAuthorized
                 // false.
-                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, AccountPermissions.GeneratorEventsApprove);
+                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, AccountPermissions.CanManageEvents);
             }
             catch (Exception ex)
             {

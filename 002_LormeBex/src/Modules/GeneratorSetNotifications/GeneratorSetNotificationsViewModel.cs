@@ -180,11 +180,11 @@ namespace LormeBex.Modules.GeneratorSetNotifications
                     {
                         case Severity.Fault:
                             _item.StatusIcon = "FaultShutdownIcon.png"; break;
-                        case Severity.FaultActive:
+                        case Severity.Error:
                             _item.StatusIcon = "FaultShutdownIcon.png"; break;
-                        case Severity.Informational:
+                        case Severity.Information:
                             _item.StatusIcon = "InformationalIcon.png"; break;
-                        case Severity.NotActive:
+                        case Severity.Normal:
                             _item.StatusIcon = "NoFaultIcon.png"; break;
                         case Severity.Warning:
                             _item.StatusIcon = "WarningIcon.png"; break;

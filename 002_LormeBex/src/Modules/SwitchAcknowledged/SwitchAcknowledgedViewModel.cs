@@ -142,8 +142,8 @@ namespace LormeBex.Modules.SwitchAcknowledged
                      switch (notification.Severity)
                      { 
                          // Both fault severities share the shutdown icon.
-                         case Severity.Faultshutdown:
-                         case Severity.Faultwarning: 
+                         case Severity.Fault:
+                         case Severity.Error: 
                                 alert.StatusIcon = "FaultShutdownIcon.png";
                                 break;
                          case Severity.Information:

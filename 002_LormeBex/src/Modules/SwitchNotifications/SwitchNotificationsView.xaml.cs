@@ -62,7 +62,7 @@ namespace LormeBex.Modules.SwitchNotifications
             // The coach mark popup appears only while the stored property says it should be shown.
             if (App.PropertyModel.Get(PropertyEnum.IsMarkAsViewedCoachMarkPageVisible).Value == true)
             {
-                DependencyService.Get<IDialogService>().ShowPopup(CoachMarkType.switchNotifications);
+                DependencyService.Get<IDialogService>().ShowPopup((int)PopupType.SwipeToMarkAckCoachMark);
             }
             viewModel = new SwitchNotificationsViewModel(AssetId, SiteId);
             BindingContext = viewModel;
@@ -98,7 +98,7 @@ namespace LormeBex.Modules.SwitchNotifications
             {
                 // Only users with full event details permission on this site may acknowledge
                 // events.
-                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, new[] { AccountPermissions.FullEventDetailsInSitesMap });
+                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, new[] { AccountPermissions.CanManageEvents });
             }
             catch (Exception ex)
             {

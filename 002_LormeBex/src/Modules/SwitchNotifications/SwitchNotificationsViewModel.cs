@@ -185,21 +185,21 @@ namespace LormeBex.Modules.SwitchNotifications
 					var convertedTime=	DependencyService.Get<ITimeConverter>().ConvertUTCToLocalTimeZone(currentEvent.Timestamp);
 					NotificationItem.Time = convertedTime.ToString("hh:mm tt");
 					NotificationItem.Date =	convertedTime.ToString("MM/dd/yyyy");
-					// Critical and FaultShutdown share one icon. A severity not listed here leaves
+					// Error and Fault share one icon. A severity not listed here leaves
 					// StatusIcon unset.
 					switch ((Severity)currentEvent.Severity)
 					{
-						case Severity.Critical:
+						case Severity.Error:
 							NotificationItem.StatusIcon = "FaultShutdownIcon.png";
 							break;
-						case Severity.FaultShutdown:
+						case Severity.Fault:
 							NotificationItem.StatusIcon = "FaultShutdownIcon.png";
 							break;
 
-						case Severity.Info:
+						case Severity.Information:
 							NotificationItem.StatusIcon = "InformationalIcon.png";
 							break;
-						case Severity.NoFault:
+						case Severity.Normal:
 							NotificationItem.StatusIcon = "NoFaultIcon.png";
 							break;
 
