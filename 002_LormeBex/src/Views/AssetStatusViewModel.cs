@@ -425,11 +425,12 @@ namespace LormeBex.Views
             }
             catch (Torlalor.PowerCommand.MobileClient.Models.WebApiProxyResponseException wAPIResponseEx)
             {
-                // A 401 response sends the sign-out message instead of showing an error, so an
-                // expired session leads the user back to sign-in rather than to a retry banner.
+                // A 401 response sends the sign-out message App listens for instead of showing an
+                // error, so an expired session leads, after App's sign-off confirmation, back to
+                // sign-in rather than to a retry banner.
                 if (wAPIResponseEx.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(App.SignOut));
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new LormeBex.Helper.CustomControl.SignOutMessage(App.SignOut));
                 }
                 else
                 {
@@ -563,7 +564,7 @@ namespace LormeBex.Views
             {
                 if (wAPIResponseEx.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(App.SignOut));
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new LormeBex.Helper.CustomControl.SignOutMessage(App.SignOut));
                 }
                 else
                 {
