@@ -5,7 +5,6 @@ using LormeBex.CustomControl;
 using LormeBex.Helper.CustomControl;
 using LormeBex.Helper.Enum;
 using LormeBex.Helper.Common;
-using LormeBex.Helper.Resx;
 using LormeBex.Model;
 using LormeBex.Repository;
 using LormeBex.ViewModel;
@@ -124,9 +123,9 @@ namespace LormeBex.Views
             var service = DependencyService.Get<IDialogService>();
             // The coach mark popup appears only when the stored flag is set and the asset kind is
             // not ATS.
-            if (res.Value && assetDetails.AssetKind != AssetKind.ATS)
+            if (res.Value && assetDetails.AssetKind != AssetKind.TransferSwitch)
             {
-                service.ShowPopup(PopupType.Transfer_Screen_CoachMark);
+                service.ShowPopup((int)PopupType.Transfer_Screen_CoachMark);
             }
 
             InitializeComponent();

@@ -12,7 +12,6 @@ namespace LormeBex.Modules.GeneratorSetNotifications
     using LormeBex.Helper.ResourceData;
     using LormeBex.Helper.Enum;
     using System.Linq;
-    using LormeBex.Helper.ServiceReference;
     using Xamarin.Forms.PlatformConfiguration;
     using Torlalor.PowerCommand.MobileClient.Models;
     using Torlalor.PowerCommand.MobileClient.Clients;
@@ -102,7 +101,7 @@ namespace LormeBex.Modules.GeneratorSetNotifications
             {
                 // A failed permission check shows the connection message and leaves IsAuthorized
                 // false.
-                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, AccountPermissions.GeneratorEventsApprove);
+                IsAuthorized = await App.User.Sites.CheckPermissionAsync(SiteId, AccountPermissions.CanManageEvents);
             }
             catch (Exception ex)
             {
