@@ -1,8 +1,9 @@
 // Stand-in for Mono.Android's Android.Content, Android.OS, Android.Util, Android.Preferences, Android.Runtime and
 // Android.Text: contexts and intents, shared preferences (kept in memory for the app's run), the UI-thread Handler,
-// the build facts of the stand-in device and logcat.
+// the build facts of the stand-in device and logcat; Java.IO.File for the app's files folder.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Android.App;
 using Android.Content.Res;
 using Android.Net;
@@ -17,7 +18,14 @@ namespace Android.Content
         public const string ConnectivityService = "connectivity";
         public const string LayoutInflaterService = "layout_inflater";
 
+        static readonly Lazy<Java.IO.File> filesDir = new Lazy<Java.IO.File>(() => new Java.IO.File(Directory.CreateDirectory(Path.Combine(
+            Environment.GetEnvironmentVariable("ANDROID_DATA") ?? Directory.CreateTempSubdirectory("android-data-").FullName, "files")).FullName));
+
         public AssetManager Assets { get; } = new AssetManager();
+
+        /// <summary>The app's own files folder: under ANDROID_DATA when that is set (kept from run to run), else a
+        /// new folder for this run, as after a fresh install.</summary>
+        public Java.IO.File FilesDir => filesDir.Value;
 
         public object GetSystemService(string name)
         {
@@ -147,6 +155,16 @@ namespace Android.Content
         bool Commit();
 
         void Apply();
+    }
+}
+
+namespace Java.IO
+{
+    public class File
+    {
+        public File(string path) => AbsolutePath = path;
+
+        public string AbsolutePath { get; }
     }
 }
 

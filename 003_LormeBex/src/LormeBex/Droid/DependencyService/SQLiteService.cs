@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using LormeBex.Repository;
 using SQLite;
@@ -15,7 +14,7 @@ namespace LormeBex.Droid.DependencyService
     {
         public SQLiteConnection GetConnection()
         {
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "LormeBex.db3");
+            string path = Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "LormeBex.db3");
             return new SQLiteConnection(path);
         }
     }
