@@ -142,8 +142,8 @@ namespace Xamarin.Forms.Platform.Android
     using global::Android.Views;
 
     /// <summary>The activity that hosts a Forms app. The app's pages are on the platform (so Page.DisplayAlert
-    /// shows); the page on top (of the modal stack, else the main page, down through navigation pages) appears,
-    /// and the one it covers disappears; Back goes to the app's navigation first.</summary>
+    /// shows); the page on top (the main page, down through navigation pages) appears, and the one it covers
+    /// disappears. The app shows no modal pages.</summary>
     public class FormsApplicationActivity : Activity
     {
         List<Page> shown = new List<Page>();
@@ -180,7 +180,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             var main = Application.Current?.MainPage;
             var pages = new List<Page>();
-            for (var page = main?.Navigation.ModalStack.LastOrDefault() ?? main; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+            for (var page = main; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
                 pages.Add(page);
             foreach (var page in shown.Except(pages).Reverse())
                 page.SendDisappearing();
@@ -189,6 +189,7 @@ namespace Xamarin.Forms.Platform.Android
             shown = pages;
         }
 
+        /// <summary>Back goes to the app's pages first; when they do not take it, the activity finishes.</summary>
         public override void OnBackPressed()
         {
             if (Application.Current?.MainPage?.SendBackButtonPressed() != true)
