@@ -39,21 +39,24 @@ namespace Xamarin.Forms
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
-            if (IsInitialized)
-                return;
-            Device.PlatformServices = new AndroidPlatformServices();
-            Device.SetIdiom(TargetIdiom.Phone);
-            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, arguments) =>
+            lock (alerts)
             {
-                var builder = new AlertDialog.Builder(Context).SetTitle(arguments.Title).SetMessage(arguments.Message);
-                if (arguments.Accept != null)
-                    builder.SetPositiveButton(arguments.Accept, (s, e) => arguments.SetResult(true));
-                builder.SetNegativeButton(arguments.Cancel, (s, e) => arguments.SetResult(false));
-                builder.Show();
-            });
-            IsInitialized = true;
+                if (IsInitialized)
+                    return;
+                Device.PlatformServices = new AndroidPlatformServices();
+                Device.SetIdiom(TargetIdiom.Phone);
+                DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+                Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+                MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, arguments) =>
+                {
+                    var builder = new AlertDialog.Builder(Context).SetTitle(arguments.Title).SetMessage(arguments.Message);
+                    if (arguments.Accept != null)
+                        builder.SetPositiveButton(arguments.Accept, (s, e) => arguments.SetResult(true));
+                    builder.SetNegativeButton(arguments.Cancel, (s, e) => arguments.SetResult(false));
+                    builder.Show();
+                });
+                IsInitialized = true;
+            }
         }
 
         class SystemResourcesProvider : ISystemResourcesProvider
