@@ -165,6 +165,15 @@ namespace Xamarin.Forms.Platform.Android
                 if (e.Element is Page)
                     DeviceScreen.Post(ShowTopPage);
             };
+            // A new main page is not a descendant added, so it is followed as it is set.
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    OnPlatform(application.MainPage);
+                    DeviceScreen.Post(ShowTopPage);
+                }
+            };
             if (application.MainPage != null)
                 OnPlatform(application.MainPage);
             application.SendStart();

@@ -115,6 +115,10 @@ namespace LormeBex.Views
                 });
                 scroll.PageAction = StringMessageActionHandler;
             }
+            else
+            {
+                App.LanguagePopUpMethod = HideLanguageSelection;
+            }
 
         }
 
