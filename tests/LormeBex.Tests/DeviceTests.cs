@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -9,8 +7,6 @@ using Device;
 using LormeBex.Droid;
 using LormeBex.Helper.CustomControl;
 using LormeBex.Views;
-using PowerCommandApi;
-using Torlalor.PowerCommand.MobileClient;
 using Xunit;
 
 // The app keeps its state in statics (App, DependencyService, the device screen), so no two tests run at once.
@@ -19,26 +15,8 @@ using Xunit;
 namespace LormeBex.Tests
 {
     /// <summary>The app started through MainActivity on the device stand-in and touched as the device does.</summary>
-    public sealed class DeviceTests : IDisposable
+    public sealed class DeviceTests : DeviceSession
     {
-        readonly CloudServer cloud = CloudServer.Start();
-        readonly IWebProxy proxy = HttpClient.DefaultProxy;
-
-        public DeviceTests()
-        {
-            // The app talks to its Local root (localhost:59229); the device's network proxy hands that on to this cloud.
-            HttpClient.DefaultProxy = new WebProxy(cloud.BaseAddress);
-            Program.Start(APIEnvironment.Local);
-            if (Program.Settle().Contains("Dont Show Again"))
-                Program.Touch("tap Dont Show Again");
-        }
-
-        public void Dispose()
-        {
-            HttpClient.DefaultProxy = proxy;
-            cloud.Dispose();
-        }
-
         [Fact]
         public void FirstScreenIsTheLoginPage()
         {
@@ -49,13 +27,8 @@ namespace LormeBex.Tests
         [Fact]
         public async Task SignInOpensTheDashboardAndRegistersPushUntilSignOff()
         {
-            Program.Touch("tap LoginPage SignIn");
-            Program.Touch("type owner@northwind.example");
-            Program.Touch("tap Sign in");
-            var screen = Program.Touch("wait Updated at");
+            var screen = SignIn("owner@northwind.example");
             Assert.Contains("  - FaultsPage Faults | (1)" + Environment.NewLine + "  - WarningPage Warnings | (1)", screen);
-            if (screen.Contains("button [OK]"))
-                Program.Touch("tap OK"); // the language, asked at the first sign-in
             Assert.Contains("  - North Plant | 1400 Industrial Blvd, Dock 3, Fridley MN 55432 | Warning", Program.Touch("tap All Sites"));
 
             var dashboard = Assert.IsType<CustomNavigationPage>(Xamarin.Forms.Application.Current.MainPage);

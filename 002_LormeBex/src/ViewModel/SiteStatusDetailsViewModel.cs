@@ -147,10 +147,10 @@ namespace LormeBex.ViewModel
         {
             PageIdGlobal = pageId;
             DeviceNetwork = DependencyService.Get<INetwork>();
+            UpdateTime = Helpers.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new System.Globalization.CultureInfo(App.LanguagePreference));
             // The load starts here and runs while the constructor finishes. DeviceNetwork and
             // PageIdGlobal are assigned before this line because LoadSiteData reads them.
             DashboardAssetDetails = new Helpers.Common.NotifyTaskCompletion<ObservableCollection<SiteDetails>>(LoadSiteData());
-            UpdateTime = Helpers.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new System.Globalization.CultureInfo(App.LanguagePreference));
 
         }
 
