@@ -70,6 +70,7 @@ namespace Device
         {
             var verb = line.Split(' ')[0];
             var rest = line.Substring(verb.Length).Trim();
+            var opened = DeviceScreen.Opened.Length;
             switch (verb)
             {
                 case "tap":
@@ -122,7 +123,8 @@ namespace Device
                 default:
                     throw new ArgumentException("unknown touch: " + verb);
             }
-            return Settle();
+            // What the touch opened in another app (browser, dialer, mail) is shown after the screen.
+            return string.Join(Environment.NewLine, DeviceScreen.Opened.Skip(opened).Select(i => "opened " + i.Data).Prepend(Settle()));
         }
 
         static void OnUi(Action<List<Item>> touch) => DeviceScreen.Send(() => touch(Screen.Read()));

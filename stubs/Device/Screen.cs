@@ -165,6 +165,10 @@ namespace Device
                 case ListView list:
                     Rows(list, items);
                     return;
+                case WebView web when web.Source is HtmlWebViewSource html:
+                    // The page's text as the web view shows it, without the markup.
+                    items.Add(new Item { Kind = "web", Text = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(html.Html ?? "", @"(\s*<[^>]*>\s*)+", " ").Trim()) });
+                    return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Walk(child, tap, items);

@@ -67,7 +67,8 @@ namespace PowerCommandApi
             On("POST", "Profile/CheckPermission", c => Cloud.Check(c.User, c.Id(), c.Body<AccountPermissions[]>()));
 
             On("GET", "Sites", c => Cloud.Group(c.User, a => a.Id == (c.User.Profile.SelectedAccount ?? a.Id)));
-            On("GET", "Sites/All", c => Cloud.Group(c.User, a => true));
+            // All: the preferred account's sites and those of the accounts it manages (every account's while none is chosen).
+            On("GET", "Sites/All", c => Cloud.Group(c.User, a => c.User.Profile.SelectedAccount is not Guid s || a.Id == s || a.ManagingAccountId == s));
             On("GET", "Sites/Personal", c => Cloud.Group(c.User, a => c.User.Permissions[a.Id].Contains(AccountPermissions.CanActAsOwner)));
             On("POST", "Sites/CheckPermission", c => Cloud.Check(c.User, Cloud.Site(c.User, c.Id()).AccountId, c.Body<AccountPermissions[]>()));
             On("GET", "Sites/GetAssets", c => Cloud.Assets.Where(a => a.SiteId == Cloud.Site(c.User, c.Id()).Id).ToList());
