@@ -21,6 +21,8 @@ namespace LormeBex.Tests
         {
             SignInScreen.AskEmail = authority => Task.FromResult("Ann@Example.com");
             var first = new PublicClientApplication(env.ClientId, env.AuthoritySignInB2C);
+            foreach (var left in first.Users)
+                first.Remove(left); // users an earlier test left signed in on this phone
             await first.AcquireTokenAsync(env.ApiScope, ByPolicy(first, env.SignInPolicyB2C), new UIParent());
 
             var next = new PublicClientApplication(env.ClientId, env.AuthoritySignInB2C);
