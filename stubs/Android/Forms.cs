@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android (Forms.Init, FormsApplicationActivity, the renderer base classes)
 // over the real Xamarin.Forms core: it runs the Forms app on the device's UI thread, shows Page.DisplayAlert as
-// a dialog on the device screen and opens Device.OpenUri addresses in another app. Nothing is drawn: native
-// sizes are empty and renderers build their views for no screen.
+// a dialog on the device screen, as it does a focused picker's choices, and opens Device.OpenUri addresses in
+// another app. Nothing is drawn: native sizes are empty and renderers build their views for no screen.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,6 +157,11 @@ namespace Xamarin.Forms.Platform.Android
             application.DescendantAdded += (s, e) =>
             {
                 OnPlatform(e.Element);
+                if (e.Element is Picker || e.Element is TimePicker || e.Element is DatePicker)
+                {
+                    ((VisualElement)e.Element).FocusChangeRequested -= OpenPicker;
+                    ((VisualElement)e.Element).FocusChangeRequested += OpenPicker;
+                }
                 if (e.Element is Page)
                     DeviceScreen.Post(ShowTopPage);
             };
@@ -178,6 +183,32 @@ namespace Xamarin.Forms.Platform.Android
                 OnPlatform(application.MainPage);
             application.SendStart();
             ShowTopPage();
+        }
+
+        /// <summary>As the Android renderers do, focusing a picker opens its dialog: a button for each item, or a
+        /// field for the time (hh:mm) or date (yyyy-mm-dd).</summary>
+        static void OpenPicker(object sender, VisualElement.FocusRequestArgs e)
+        {
+            if (!e.Focus)
+                return;
+            var builder = new AlertDialog.Builder(Forms.Context);
+            var field = new global::Android.Widget.EditText(Forms.Context);
+            if (sender is Picker picker)
+            {
+                builder.SetTitle(picker.Title);
+                for (var i = 0; i < picker.Items.Count; i++)
+                {
+                    var index = i;
+                    builder.SetPositiveButton(picker.Items[i], (s, a) => picker.SelectedIndex = index);
+                }
+            }
+            else if (sender is TimePicker time)
+                builder.SetView(field).SetPositiveButton("OK", (s, a) => time.Time = TimeSpan.Parse(field.Text ?? ""));
+            else if (sender is DatePicker date)
+                builder.SetView(field).SetPositiveButton("OK", (s, a) => date.Date = DateTime.Parse(field.Text ?? ""));
+            field.Hint = sender is TimePicker ? "hh:mm" : "yyyy-mm-dd";
+            builder.SetNegativeButton("Cancel", null).Show();
+            e.Result = true;
         }
 
         static void OnPlatform(Element element)

@@ -748,6 +748,7 @@ namespace LormeBex.ViewModel
                     // Computed from the loaded schedule, the same way as after a successful save.
                     var exerciseScheduleMsgValue = getExerciseScheduleMessage(schedule.StartDate, schedule.EndDate, schedule.Interval);
                     exerciseScheduleMessage = exerciseScheduleMsgValue;
+                    UpdateNormalGensetExerciseUI?.Invoke(schedule);
                 }
 
                 var TimeEnd = DateTime.Now.Ticks;
