@@ -91,6 +91,10 @@ namespace LormeBex.ViewModel
             AssetName = assetDetails.AssetName;
             AssetKind = assetDetails.AssetKind;
             CurrentPage = page;
+            // Placeholder text shown until the first successful fetch replaces it with an "Updated
+            // at" time.
+            UpdateTime = Helper.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
+            UpdateCountTime = Helper.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
             // Each page fills only its own parts. Properties for other pages stay null, such as
             // the header templates, which the events refresh uses.
             switch (page)
@@ -121,10 +125,6 @@ namespace LormeBex.ViewModel
                 ViewPage = sender;
             });
 
-            // Placeholder text shown until the first successful fetch replaces it with an "Updated
-            // at" time.
-            UpdateTime = Helper.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
-            UpdateCountTime = Helper.ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
             // IsClicked is the start/stop gate. It must start true or the first tap returns at
             // once.
             IsClicked = true;

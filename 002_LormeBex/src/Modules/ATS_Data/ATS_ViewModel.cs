@@ -46,9 +46,9 @@ namespace LormeBex.Modules.ATS_Data
             DataTypeGlobal = aTSDataType;
             AssetId = AssetsId;
             AssetTypeGlobal = assetType;
-            RefreshData(aTSDataType);
             // Shows the localized loading text until a loader writes its own "updated at" time.
             UpdateTime = ResourceData.AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
+            RefreshData(aTSDataType);
         }
         bool _isBusy;
         public bool IsBusy

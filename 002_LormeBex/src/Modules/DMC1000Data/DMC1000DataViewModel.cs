@@ -40,8 +40,8 @@ namespace LormeBex.Modules.DMC1000Data
             DeviceNetwork = DependencyService.Get<INetwork>();
             AssetId = AssetsId;
             DataTypeGlobal = type;
-            RefreshData(type);
             UpdateTime = AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
+            RefreshData(type);
 
         }
 

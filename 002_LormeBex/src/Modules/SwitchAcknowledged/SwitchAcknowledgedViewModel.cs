@@ -86,10 +86,10 @@ namespace LormeBex.Modules.SwitchAcknowledged
             AssetId = AssetsId;
             IsEmptyNotificationVisible = false;
             IsNotificationVisible = true;
+            UpdateTime = AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
             // Loading starts in the constructor; the wrapper lets the list bind to the result when
             // the task finishes.
             TransferSwitchAcknowledgedNotificationsList = new NotifyTaskCompletion<System.Collections.ObjectModel.ObservableCollection<NotificationItemDetail>>(GetActiveTransferSwitchAcknowledgedNotificationsData());
-            UpdateTime = AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
         }
 
         /// <summary>

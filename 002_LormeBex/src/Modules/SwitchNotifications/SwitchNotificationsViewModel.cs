@@ -63,6 +63,9 @@ namespace LormeBex.Modules.SwitchNotifications
             IsNotificationVisible = true;
             IsBusy = true;
 
+            // Placeholder text until the fetch writes the real "updated at" time.
+            UpdateTime = AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
+
             // NotifyTaskCompletion wraps the running fetch so the view can bind to its state.
             // ChangeIndicatorStatus is attached so the busy flag clears when that state changes.
             TransferSwitchNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(GetActiveTransferSwitchNotificationsData());
@@ -95,9 +98,6 @@ namespace LormeBex.Modules.SwitchNotifications
                     }
                 }
             });
-
-            // Placeholder text until the fetch writes the real "updated at" time.
-            UpdateTime = AssetsData.ResourceManager.GetString("LoadingData", new CultureInfo(App.LanguagePreference));
 
             // Any published acknowledgement triggers a fresh fetch, so acknowledged alerts drop
             // off this list.
