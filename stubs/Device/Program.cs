@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
@@ -143,11 +144,36 @@ namespace Device
             return screen;
         }
 
-        /// <summary>The screen once it has not changed for half a second (or after ten seconds).</summary>
+        /// <summary>The app's requests to the cloud that have not been answered yet (the hub's open stream aside).</summary>
+        static int loading;
+
+        static Program() => DiagnosticListener.AllListeners.Subscribe(new Watch<DiagnosticListener>(listener =>
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener")
+                listener.Subscribe(new Watch<KeyValuePair<string, object>>(e =>
+                {
+                    var request = e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) as HttpRequestMessage;
+                    if (request == null || request.RequestUri.AbsolutePath.Contains("/signalr/"))
+                        return;
+                    if (e.Key.EndsWith("Out.Start"))
+                        Interlocked.Increment(ref loading);
+                    else if (e.Key.EndsWith("Out.Stop"))
+                        Interlocked.Decrement(ref loading);
+                }));
+        }));
+
+        class Watch<T>(Action<T> next) : IObserver<T>
+        {
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
+
+        /// <summary>The screen once it has not changed for half a second with nothing loading (or after ten seconds).</summary>
         public static string Settle()
         {
             var (screen, since, start) = (Read(), DateTime.Now, DateTime.Now);
-            while (DateTime.Now - since < TimeSpan.FromMilliseconds(500) && DateTime.Now - start < TimeSpan.FromSeconds(10))
+            while ((DateTime.Now - since < TimeSpan.FromMilliseconds(500) || Volatile.Read(ref loading) > 0) && DateTime.Now - start < TimeSpan.FromSeconds(10))
             {
                 Thread.Sleep(100);
                 var now = Read();

@@ -46,7 +46,7 @@ namespace LormeBex.Tests
 
             screen = Program.Touch("tap SingleSiteAssets Assets");
             Assert.StartsWith("== SingleSiteAssetsDetail ==", screen);
-            Assert.Contains("  - Main Generator | NoFault" + NL + "  - Main Transfer Switch | NoFault" + NL + "  - Paralleling Master | Warning", screen);
+            Assert.Contains("  - Main Generator | Cirrus | NoFault | Stopped" + NL + "  - Main Transfer Switch | NoFault | S1connectedallAvialbleText" + NL + "  - Paralleling Master | Warning", screen);
         }
 
         [Fact]

@@ -76,8 +76,8 @@ namespace LormeBex.Tests
 
             Program.Touch("back");
             screen = Program.Touch("tap Paralleling Master");
-            Assert.Contains("button [Got It]", screen); // the command coach mark, for kinds other than ATS
-            screen = Program.Touch("tap Got It");
+            if (screen.Contains("button [Got It]")) // the command coach mark, until it is dismissed for this sign-in
+                screen = Program.Touch("tap Got It");
             Assert.Contains("Paralleling Master" + NL + "North Plant" + NL + "Warning" + NL, screen);
             Assert.DoesNotContain("StartTest", screen); // no test for a MasterControl
             Assert.Contains("  - ActiveTransferSwitch Events" + NL + "  - ActiveTransferSwitch Data" + NL + "  - ActiveTransferSwitch Nameplate", screen);
