@@ -429,7 +429,7 @@ namespace LormeBex.ViewModel
                 if (asset.LastTelemetry.Properties.Where(d => d.Name.ToLower() == "isexercising" && (string)d.Value == "0").Any())
                 {
                     // Starting requires all of these: the asset is reachable and its status is not
-                    // None, the start command is enabled, remote mode is "1", the fault type is
+                    // Unknown, the start command is enabled, remote mode is "1", the fault type is
                     // not "4", and standby mode is "1".
                     isScheduleEnabled = (asset.Status != OperationalStatus.Offline && asset.Status != OperationalStatus.Unknown && commandsList.Where(d => d.CommandString.Equals("startexercise", StringComparison.OrdinalIgnoreCase) && d.IsEnabled).Any() && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isremoteenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any() ? GetPropertyValueAsString(asset, "faulttype") != "4" : false) && asset.LastTelemetry.Properties.Where(d => d.Name.Equals("isstandbyenabled", StringComparison.OrdinalIgnoreCase) && (string)d.Value == "1").Any();
                 }
