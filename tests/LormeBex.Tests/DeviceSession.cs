@@ -23,7 +23,7 @@ namespace LormeBex.Tests
                 Program.Touch("tap Dont Show Again");
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             HttpClient.DefaultProxy = proxy;
             cloud.Dispose();

@@ -16,27 +16,16 @@ using Xunit;
 namespace LormeBex.Tests
 {
     /// <summary>A generator set (Cirrus, PS0600, Arrow) opened from its site's assets on the device and used as a user does.</summary>
-    public sealed class GeneratorSetTests : IDisposable
+    public sealed class GeneratorSetTests : DeviceSession
     {
-        readonly CloudServer cloud = CloudServer.Start();
-        readonly IWebProxy proxy = HttpClient.DefaultProxy;
 
-        public GeneratorSetTests()
-        {
-            HttpClient.DefaultProxy = new WebProxy(cloud.BaseAddress);
-            Program.Start(APIEnvironment.Local);
-            if (Program.Settle().Contains("Dont Show Again"))
-                Program.Touch("tap Dont Show Again");
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             // Signs off (the sign-in keeps its user for the run), so the next test signs in afresh.
             Touch("tap Menu");
             Touch("tap Menu SignOff");
             Touch("tap SignOff");
-            HttpClient.DefaultProxy = proxy;
-            cloud.Dispose();
+            base.Dispose();
         }
 
         /// <summary>Touches, then closes the coach mark the app shows the first time a screen opens.</summary>

@@ -18,22 +18,12 @@ using Xunit;
 namespace LormeBex.Tests
 {
     /// <summary>The menu's Settings and Contact pages and Sign Off, touched on the device as the user does.</summary>
-    public sealed class SettingsTests : IDisposable
+    public sealed class SettingsTests : DeviceSession
     {
         static readonly Guid Northwind = new Guid("c0000000-0000-0000-0000-000000000001");
-        readonly CloudServer cloud = CloudServer.Start();
-        readonly IWebProxy proxy = HttpClient.DefaultProxy;
         readonly CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
 
-        public SettingsTests()
-        {
-            HttpClient.DefaultProxy = new WebProxy(cloud.BaseAddress);
-            Program.Start(APIEnvironment.Local);
-            if (Program.Settle().Contains("Dont Show Again"))
-                Program.Touch("tap Dont Show Again");
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             // The phone keeps its dialogs, signed-in users and language; the next test starts without them, in English.
             foreach (var dialog in DeviceScreen.Dialogs)
@@ -45,8 +35,7 @@ namespace LormeBex.Tests
             prefs.LanguagePreference = "en";
             App.UserPreferencesDatabase.Update(prefs);
             CultureInfo.DefaultThreadCurrentCulture = culture;
-            HttpClient.DefaultProxy = proxy;
-            cloud.Dispose();
+            base.Dispose();
         }
 
         ProfileInfoModel Owner => cloud.Cloud.Users.First(u => u.Profile.Email == "owner@northwind.example").Profile;

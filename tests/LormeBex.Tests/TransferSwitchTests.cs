@@ -15,26 +15,15 @@ using Xunit;
 namespace LormeBex.Tests
 {
     /// <summary>The North Plant transfer switch and MasterControl unit, opened from the site's assets on the device.</summary>
-    public sealed class TransferSwitchTests : IDisposable
+    public sealed class TransferSwitchTests : DeviceSession
     {
-        readonly CloudServer cloud = CloudServer.Start();
-        readonly IWebProxy proxy = HttpClient.DefaultProxy;
         static readonly string NL = Environment.NewLine;
 
-        public TransferSwitchTests()
-        {
-            HttpClient.DefaultProxy = new WebProxy(cloud.BaseAddress);
-            Program.Start(APIEnvironment.Local);
-            if (Program.Settle().Contains("Dont Show Again"))
-                Program.Touch("tap Dont Show Again");
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             foreach (var user in App.AuthenticationClient.Users.ToList())
                 App.AuthenticationClient.Remove(user); // signed off, as the other tests expect
-            HttpClient.DefaultProxy = proxy;
-            cloud.Dispose();
+            base.Dispose();
         }
 
         Asset Switch => cloud.Cloud.Assets.First(a => a.Name == "Main Transfer Switch");
