@@ -85,8 +85,7 @@ namespace LormeBex.Tests
             Touch("tap Enter");
 
             Assert.True(SpinWait.SpinUntil(() => Telemetry("Main Generator", "controlstate") == "Running", 5000));
-            Touch("back");
-            Assert.Contains("button [Stop]", Touch("tap Main Generator"));
+            Assert.Contains(Lines("Running", "Updated at"), Touch("wait button [Stop]")); // pushed to the open card
         }
 
         [Fact]

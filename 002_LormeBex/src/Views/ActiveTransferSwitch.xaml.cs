@@ -303,6 +303,7 @@ namespace LormeBex.Views
             // Tells the view model to load detailed data for this page. This only runs when the
             // device is online.
             MessagingCenter.Send((Page)this, "BindingContextChanged.ActiveTransferSwitchViewModel");
+            transferSwitchData.OpenAsset(AssetId);
         }
 
         protected override void OnDisappearing()

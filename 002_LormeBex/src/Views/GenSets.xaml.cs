@@ -327,6 +327,7 @@ namespace LormeBex.Views
                 }
             }
             MessagingCenter.Send<Page>(this, "BindingContextChanged." + typeof(GenSetDataViewModel).Name);
+            genSetData.OpenAsset(AssetId);
 
             var checkFirstTimeCommandCoachMarkPageShow = App.PropertyModel.Get(PropertyEnum.IsCommandCoachMarkPageVisible);
         }

@@ -54,5 +54,7 @@ namespace LormeBex.Helper.Common
         Task<ObservableCollection<AssetDataAnnunciatorItemDetail>> LoadAnnunciatorData(SignalRDataModel SignalRData = null);
 
         Task<ObservableCollection<AssetDataEngineItemDetail>> LoadSourceStatusData(SignalRDataModel SignalRData = null);
+
+        Task<Microsoft.AspNet.SignalR.Client.Hubs.Subscription> OpenAsset(Guid assetId);
     }
 }

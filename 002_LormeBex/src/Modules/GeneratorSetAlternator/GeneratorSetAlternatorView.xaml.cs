@@ -108,6 +108,7 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                     IsBackRefresh = false;
                     RefreshDataOnNetworkChange();
                 }
+                viewModel.OpenAsset(AssetIdGlobal);
             }
         }
 

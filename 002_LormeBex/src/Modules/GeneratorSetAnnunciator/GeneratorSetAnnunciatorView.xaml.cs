@@ -101,6 +101,7 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
                     IsBackRefresh = false;
                     RefreshDataOnNetworkChange();
                 }
+                viewModel.OpenAsset(AssetIdGlobal);
             }
         }
 

@@ -119,6 +119,7 @@ namespace LormeBex.Modules.GeneratorSetEngine
             else
             {
                 genSetData.GeneratorSetEngineDataItemDetailList = new NotifyTaskCompletion<ObservableCollection<AssetDataEngineItemDetail>>(genSetData.LoadGeneratorSetEngineData(null));
+                genSetData.OpenAsset(AssetIdGlobal);
 
             }
             

@@ -119,6 +119,7 @@ namespace LormeBex.Modules.SwitchAnnunciator
                         IsBackRefresh = false;
                         RefreshDataOnNetworkChange();
                     }
+                    viewModel.OpenAsset(AssetIdGlobal);
                     // The menu actions are wired only when the device is online.
                     menuControl.PageAction = StringMessageActionHandler;
             }

@@ -143,6 +143,7 @@ namespace LormeBex.Modules.SwitchLoadSourceData
             }
 
             base.OnAppearing();
+            viewModel.OpenAsset(AssetIdGlobal);
             menuControl.PageAction = StringMessageActionHandler;
         }
 

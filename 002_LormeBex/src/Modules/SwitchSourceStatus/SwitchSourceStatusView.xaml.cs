@@ -107,6 +107,7 @@ namespace LormeBex.Modules.SwitchSourceStatus
                     RefreshDataOnNetworkChange();
                 }
             }
+            viewModel.OpenAsset(AssetIdGlobal);
             menuControl.PageAction = StringMessageActionHandler;
         }
         async void StringMessageActionHandler(ICustomMessage message)
