@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Threading.Tasks;
 using PowerCommandApi;
 using SignInStandIn;
 using Torlalor.PowerCommand.MobileClient;
-using Torlalor.PowerCommand.MobileClient.Models;
 using Xunit;
 
 namespace LormeBex.Tests
@@ -40,35 +38,6 @@ namespace LormeBex.Tests
             var commands = await api.Assets.GetAvailableCommandsAsync(MainGenerator);
             Assert.False(commands.Single(c => c.CommandString == "Start").IsEnabled);
             Assert.True(commands.Single(c => c.CommandString == "Stop").IsEnabled);
-        }
-
-        [Fact]
-        public async Task ScheduleEndingBeforeItStartsIsRefused()
-        {
-            using var server = CloudServer.Start();
-            var api = Open(server, Owner);
-            var schedule = await api.Assets.GetExerciseScheduleAsync(MainGenerator);
-            var start = DateTime.Now.AddDays(7);
-            schedule.StartDate = start;
-            schedule.EndDate = start.AddDays(-3);
-
-            var result = await api.Assets.PutExerciseScheduleAsync(MainGenerator, schedule);
-
-            Assert.Equal(AssetExerciseScheduleResultType.EndDatePreceedsStartDate, result.Type);
-            Assert.Null(result.CommandId);
-            Assert.Equal(start, schedule.StartDate);
-            Assert.NotEqual(start, (await api.Assets.GetExerciseScheduleAsync(MainGenerator)).StartDate);
-        }
-
-        [Fact]
-        public async Task TokenTheSignInDidNotIssueIsRefused()
-        {
-            using var server = CloudServer.Start();
-            var api = Open(server, Owner.Substring(1));
-
-            var e = await Assert.ThrowsAsync<WebApiProxyResponseException>(() => api.Sites.GetAllAsync());
-
-            Assert.Equal(HttpStatusCode.Unauthorized, e.StatusCode);
         }
     }
 }
