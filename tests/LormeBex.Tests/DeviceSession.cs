@@ -29,6 +29,13 @@ namespace LormeBex.Tests
             cloud.Dispose();
         }
 
+        /// <summary>Touches, then closes the coach mark the app shows the first time a screen opens.</summary>
+        protected static string Touch(string line)
+        {
+            var screen = Program.Touch(line);
+            return screen.Contains("button [Got It]") ? Program.Touch("tap Got It") : screen;
+        }
+
         /// <summary>Signs the user in from the login page and keeps the language asked at the first sign-in; returns the dashboard.</summary>
         protected static string SignIn(string email)
         {

@@ -28,13 +28,6 @@ namespace LormeBex.Tests
             base.Dispose();
         }
 
-        /// <summary>Touches, then closes the coach mark the app shows the first time a screen opens.</summary>
-        static string Touch(string line)
-        {
-            var screen = Program.Touch(line);
-            return screen.Contains("button [Got It]") ? Program.Touch("tap Got It") : screen;
-        }
-
         /// <summary>Signs in, goes to the site's assets (a multi-site user through All Sites) and opens the asset.</summary>
         static string Open(string email, string site, string asset)
         {

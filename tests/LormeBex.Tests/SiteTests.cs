@@ -65,8 +65,7 @@ namespace LormeBex.Tests
             OpenNorthPlant();
             var screen = Program.Touch("tap SingleSiteAssets Events");
             Assert.Contains("  - SiteNewNotifications New | (2)" + NL + "  - SiteAcknowledged Acknowledged | (2)", screen);
-            if (Program.Touch("tap New").Contains("Got It"))
-                Program.Touch("tap Got It"); // the swipe coach mark, shown once
+            Touch("tap New"); // past the swipe coach mark, shown once
 
             screen = Program.Touch("tap Generator 3 not available > GeneratorSetNotificationsView Acknowledge");
             Assert.DoesNotContain("Generator 3 not available", screen);
@@ -87,9 +86,7 @@ namespace LormeBex.Tests
             Program.Touch("tap All Sites");
             Program.Touch("tap North Plant");
             Program.Touch("tap SingleSiteAssets Events");
-            var screen = Program.Touch("tap New");
-            if (screen.Contains("Got It"))
-                screen = Program.Touch("tap Got It");
+            var screen = Touch("tap New");
 
             Assert.Contains("Low coolant temperature", screen);
             Assert.DoesNotContain("Acknowledge}", screen);

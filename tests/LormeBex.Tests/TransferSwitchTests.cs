@@ -43,8 +43,7 @@ namespace LormeBex.Tests
             Program.Touch("tap All Sites");
             Program.Touch("tap North Plant");
             Assert.StartsWith("== SingleSiteAssetsDetail ==", Program.Touch("tap SingleSiteAssets Assets"));
-            var screen = Program.Touch("tap " + asset);
-            return screen.Contains("button [Got It]") ? Program.Touch("tap Got It") : screen;
+            return Touch("tap " + asset);
         }
 
         /// <summary>Taps and waits until the page shows the text (a page may wait before it opens the next).</summary>
@@ -64,9 +63,7 @@ namespace LormeBex.Tests
                 + "  - ActiveTransferSwitch Events" + NL + "  - ActiveTransferSwitch Data" + NL + "  - ActiveTransferSwitch Nameplate", screen);
 
             Program.Touch("back");
-            screen = Program.Touch("tap Paralleling Master");
-            if (screen.Contains("button [Got It]")) // the command coach mark, until it is dismissed for this sign-in
-                screen = Program.Touch("tap Got It");
+            screen = Touch("tap Paralleling Master"); // past the command coach mark, until it is dismissed for this sign-in
             Assert.Contains("Paralleling Master" + NL + "North Plant" + NL + "Warning" + NL, screen);
             Assert.DoesNotContain("StartTest", screen); // no test for a MasterControl
             Assert.Contains("  - ActiveTransferSwitch Events" + NL + "  - ActiveTransferSwitch Data" + NL + "  - ActiveTransferSwitch Nameplate", screen);
@@ -180,9 +177,7 @@ namespace LormeBex.Tests
         {
             Open("Paralleling Master");
             Assert.Contains("  - New | (1)" + NL + "  - Acknowledged | (0)", Program.Touch("tap ActiveTransferSwitch Events"));
-            var screen = Program.Touch("tap New");
-            if (screen.Contains("button [Got It]"))
-                screen = Program.Touch("tap Got It"); // the swipe coach mark
+            var screen = Touch("tap New"); // past the swipe coach mark
             Assert.Contains("  - 1320 | Warning | Generator 3 not available | ", screen);
             Program.Touch("tap 1320 > GeneratorSetNotificationsView Acknowledge");
             Program.Touch("wait SiteNewNotifications YouHaveNoNewNotifications"); // the list, fetched again
@@ -199,9 +194,7 @@ namespace LormeBex.Tests
         {
             Open("Paralleling Master", "viewer@northwind.example");
             Program.Touch("tap ActiveTransferSwitch Events");
-            var screen = Program.Touch("tap New");
-            if (screen.Contains("button [Got It]"))
-                screen = Program.Touch("tap Got It");
+            var screen = Touch("tap New");
             Assert.Contains("  - 1320 | Warning | Generator 3 not available | ", screen);
             Assert.DoesNotContain("Acknowledge}", screen);
         }
