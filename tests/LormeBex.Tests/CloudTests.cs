@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using PowerCommandApi;
 using SignInStandIn;
 using Torlalor.PowerCommand.MobileClient;
+using Torlalor.PowerCommand.MobileClient.Models;
 using Xunit;
 
 namespace LormeBex.Tests
@@ -38,6 +40,9 @@ namespace LormeBex.Tests
             var commands = await api.Assets.GetAvailableCommandsAsync(MainGenerator);
             Assert.False(commands.Single(c => c.CommandString == "Start").IsEnabled);
             Assert.True(commands.Single(c => c.CommandString == "Stop").IsEnabled);
+
+            var refused = await Assert.ThrowsAsync<WebApiProxyResponseException>(() => api.Assets.SendCommandAsync(MainGenerator, start));
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         }
     }
 }

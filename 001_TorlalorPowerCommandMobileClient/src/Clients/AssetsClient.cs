@@ -82,8 +82,8 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
         }
 
         /// <summary>
-        /// Any request or status failure is caught here, so the body read below runs on either the
-        /// server's response or an empty new message.
+        /// Any request or status failure is rethrown here, so the body read below runs only on the
+        /// server's successful response.
         /// </summary>
         public virtual async Task<Guid> SendCommandAsync(Guid id, CommandModel command)
         {
@@ -97,6 +97,7 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
             }
             catch (Exception)
             {
+                throw;
             }
 
             return await response.Content.ReadAsAsync<Guid>();
