@@ -89,8 +89,11 @@ namespace LormeBex.Helper.UnitConvertor
             if (Family != changeUnitModel.NewUnitSet.Family)
                 return;
 
-            // Converts the current Value, so a second identical message would convert an already
-            // converted number again.
+            // Already in the target unit, so there is nothing to convert.
+            if (UnitSetId == changeUnitModel.NewUnitSet.Id)
+                return;
+
+            // Converts the current Value.
             var newUnit = UnitConverter.Convert(changeUnitModel, Value);
             // Null means no conversion applied, so every field is kept.
             if (newUnit == null)
