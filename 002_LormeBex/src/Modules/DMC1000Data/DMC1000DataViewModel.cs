@@ -360,6 +360,7 @@ namespace LormeBex.Modules.DMC1000Data
                 
                
                     var records = new ObservableCollection<AssetDataEngineItemDetail>();
+                await App.UpdateAuthTokenIfExpired();
                 AssetDetailModel details = new AssetDetailModel();
                 if (SignalRData != null)
                 {
@@ -690,9 +691,9 @@ namespace LormeBex.Modules.DMC1000Data
                         records.Add(new DataAlternatorItemDetail
                         {
                             AlternatorValue = TransferSwitchData.ResourceManager.GetString("VoltageLL", new CultureInfo(App.LanguagePreference)),
-                            AlternatorL1Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-                            AlternatorL2Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-                            AlternatorL3Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
+                            AlternatorL1Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1L2Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+                            AlternatorL2Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2L3Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+                            AlternatorL3Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3L1Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ?details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
                         });
 
                     }
@@ -714,9 +715,9 @@ namespace LormeBex.Modules.DMC1000Data
                         records.Add(new DataAlternatorItemDetail
                         {
                             AlternatorValue = TransferSwitchData.ResourceManager.GetString("VoltageLN", new CultureInfo(App.LanguagePreference)),
-                            AlternatorL1Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-                            AlternatorL2Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-                            AlternatorL3Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
+                            AlternatorL1Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+                            AlternatorL2Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+                            AlternatorL3Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceAL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
                         });
                     }
                     else
@@ -902,9 +903,9 @@ namespace LormeBex.Modules.DMC1000Data
 						records.Add(new DataAlternatorItemDetail
 						{
 							AlternatorValue = TransferSwitchData.ResourceManager.GetString("VoltageLL", new CultureInfo(App.LanguagePreference)),
-							AlternatorL1Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-							AlternatorL2Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-							AlternatorL3Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
+							AlternatorL1Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1L2Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1L2Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+							AlternatorL2Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2L3Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2L3Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+							AlternatorL3Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3L1Voltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3L1Voltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
 						});
 
 					}
@@ -926,9 +927,9 @@ namespace LormeBex.Modules.DMC1000Data
 						records.Add(new DataAlternatorItemDetail
 						{
 							AlternatorValue = TransferSwitchData.ResourceManager.GetString("VoltageLN", new CultureInfo(App.LanguagePreference)),
-							AlternatorL1Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-							AlternatorL2Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
-							AlternatorL3Value = details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value.ToString() != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
+							AlternatorL1Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL1NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+							AlternatorL2Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL2NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString,
+							AlternatorL3Value = (details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3NVoltage, StringComparison.OrdinalIgnoreCase))?.Value.ToString() ?? string.Empty) != string.Empty ? details.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(TransferSwitchData.SourceBL3NVoltage, StringComparison.OrdinalIgnoreCase)).Value + TransferSwitchData.v : TransferSwitchData.EmptyString
 						});
 					}
 					else
