@@ -319,6 +319,11 @@ namespace LormeBex.Modules.GeneratorSetAcknowledged
                 IsEmptyNotificationVisible = true;
                 IsNotificationVisible = false;
             }
+            else
+            {
+                IsEmptyNotificationVisible = false;
+                IsNotificationVisible = true;
+            }
             return records;
         }
 
