@@ -92,6 +92,7 @@ namespace LormeBex.Modules.GeneratorSetAlternator
             // line after it also dereferences DeviceNetwork without a check.
             if (_handler != null || viewModel.DeviceNetwork != null)
             {
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
             }
 
