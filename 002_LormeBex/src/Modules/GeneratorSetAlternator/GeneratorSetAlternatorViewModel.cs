@@ -163,14 +163,14 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                             DataAlternatorItemDetail()
                         {
                             AlternatorValue = GetResourceData.GetResourceValueFromGenSetData("VoltageLL"),
-                            AlternatorL1Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1L2Voltage,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL1Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1L2Voltage,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1L2Voltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
-                            AlternatorL2Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2L3Voltage,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL2Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2L3Voltage,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2L3Voltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
-                            AlternatorL3Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3L1Voltage,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL3Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3L1Voltage,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3L1Voltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
                         });
                     }
@@ -196,14 +196,14 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                             DataAlternatorItemDetail()
                         {
                             AlternatorValue = GetResourceData.GetResourceValueFromGenSetData("VoltageLN"),
-                            AlternatorL1Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1NVoltage,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL1Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1NVoltage,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1NVoltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
-                            AlternatorL2Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2NVoltage,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL2Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2NVoltage,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2NVoltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
-                            AlternatorL3Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3NVoltage,
-                             StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL3Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3NVoltage,
+                             StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                              Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3NVoltage, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.v : GenSetData.EmptyString,
                         });
                     }
@@ -230,14 +230,14 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                             DataAlternatorItemDetail()
                         {
                             AlternatorValue = GetResourceData.GetResourceValueFromGenSetData("Current"),
-                            AlternatorL1Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1Current,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL1Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1Current,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L1Current, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.a : GenSetData.EmptyString,
-                            AlternatorL2Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2Current,
-                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString() + GenSetData.a != string.Empty ?
+                            AlternatorL2Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2Current,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L2Current, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.a : GenSetData.EmptyString,
-                            AlternatorL3Value = Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3Current,
-                            StringComparison.CurrentCultureIgnoreCase)).Value.ToString() != string.Empty ?
+                            AlternatorL3Value = !string.IsNullOrEmpty(Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3Current,
+                            StringComparison.CurrentCultureIgnoreCase))?.Value?.ToString()) ?
                             Datalist.LastTelemetry.Properties.FirstOrDefault(s => s.Name.Equals(GenSetData.L3Current, StringComparison.CurrentCultureIgnoreCase)).Value?.ToString() + GenSetData.a : GenSetData.EmptyString,
                         });
                     }
