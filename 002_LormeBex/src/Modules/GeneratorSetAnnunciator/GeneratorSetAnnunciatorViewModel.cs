@@ -486,8 +486,8 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
 
                 App.SignalRUpdate = await App.User.OpenAssetTelemetryObserver(assetId);
                 // Each push builds a new load from the pushed telemetry. The list property is
-                // replaced once that load's task finishes, and the continuation is not marshalled
-                // back to the UI thread.
+                // replaced once that load's task finishes, and that assignment is marshalled back
+                // to the UI thread.
                 App.SignalRUpdate.OnUpdateTelemetry += (sender, e) =>
                 {
                     // The flag only blocks reentry while the handler is running synchronously. It
@@ -509,7 +509,7 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
                         {
                             if (t.IsCompleted)
                             {
-                                GeneratorSetAnnunciatorItemDetailList = temp;
+                                Device.BeginInvokeOnMainThread(() => GeneratorSetAnnunciatorItemDetailList = temp);
                             }
                         });
 
@@ -631,11 +631,12 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
             IsBusy = true;
             RefreshCommand.ChangeCanExecute();
 
-            // While the connection error is showing, a refresh does not reload; the message stays
-            // until some other path clears it. Every other error is hidden and the load is
+            // While the connection error is showing and the device is still offline, a refresh
+            // does not reload; the message stays. Otherwise the error is hidden and the load is
             // retried.
             if (!ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) ||
-                !IsErrorVisible)
+                !IsErrorVisible ||
+                !DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
             {
                 IsErrorVisible = false;
                 GeneratorSetAnnunciatorItemDetailList =
