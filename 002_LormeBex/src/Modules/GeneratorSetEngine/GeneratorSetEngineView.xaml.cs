@@ -91,6 +91,10 @@ namespace LormeBex.Modules.GeneratorSetEngine
         public void ForceOnAppearing()
         {
             // Lets the app reuse the appearing logic on resume, which re-subscribes and reloads.
+            if (genSetData.DeviceNetwork != null)
+            {
+                genSetData.DeviceNetwork.ReachabilityChanged -= handler;
+            }
             OnAppearing();
         }
 
