@@ -394,8 +394,8 @@ namespace LormeBex.Modules.GeneratorSetEngine
 				App.SignalRUpdate = await App.User.OpenAssetTelemetryObserver(assetId);
 				App.SignalRUpdate.OnUpdateTelemetry += (sender, e) =>
 				{
-					// Skips a push that arrives while the flag is set. The flag is cleared right
-					// after the load is started, not when it ends.
+					// Skips a push that arrives while the flag is set. The flag is cleared on the
+					// UI thread once the load ends.
 					if (!isRefreshing)
 					{
 						isRefreshing = true;
@@ -411,16 +411,17 @@ namespace LormeBex.Modules.GeneratorSetEngine
 						var temp = new NotifyTaskCompletion<ObservableCollection<AssetDataEngineItemDetail>>(LoadGeneratorSetEngineData(signalRData));
 						temp.Task.ContinueWith(t =>
 						{
-							// In the task library IsCompleted is also true for faulted and
-							// canceled tasks, so the list is replaced in every case.
-							if (t.IsCompleted)
+							Device.BeginInvokeOnMainThread(() =>
 							{
-								GeneratorSetEngineDataItemDetailList = temp;
-							}
-
+								// In the task library IsCompleted is also true for faulted and
+								// canceled tasks, so the list is replaced in every case.
+								if (t.IsCompleted)
+								{
+									GeneratorSetEngineDataItemDetailList = temp;
+								}
+								isRefreshing = false;
+							});
 						});
-
-						isRefreshing = false;
 					}
 				};
 			}
@@ -498,9 +499,8 @@ namespace LormeBex.Modules.GeneratorSetEngine
 
 					else
 					{
-						// Parses with the current culture, whereas the rounding step used the
-						// invariant culture.
-						value = Convert.ToString(unitConvertervm.GalonToLiter(Convert.ToDouble(value))) + ResourceData.GenSetData.Lhr;
+						// Parses with the invariant culture, as the rounding step does.
+						value = Convert.ToString(unitConvertervm.GalonToLiter(Convert.ToDouble(value, CultureInfo.InvariantCulture))) + ResourceData.GenSetData.Lhr;
 						FuelRateResult.AssetsValue = value;
 					}
 				}
@@ -519,7 +519,7 @@ namespace LormeBex.Modules.GeneratorSetEngine
 					{
 						// Same suffix rule as fuel rate. The psi constant must equal the appended
 						// text exactly.
-						value = Convert.ToString(unitConvertervm.PsiToKpa(Convert.ToDouble(value))) + ResourceData.GenSetData.kPa;
+						value = Convert.ToString(unitConvertervm.PsiToKpa(Convert.ToDouble(value, CultureInfo.InvariantCulture))) + ResourceData.GenSetData.kPa;
 						OilPressureResult.AssetsValue = value;
 					}
 				}
