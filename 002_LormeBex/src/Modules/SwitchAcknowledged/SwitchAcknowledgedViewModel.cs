@@ -218,6 +218,11 @@ namespace LormeBex.Modules.SwitchAcknowledged
                 IsEmptyNotificationVisible = true;
                 IsNotificationVisible = false;
             }
+            else
+            {
+                IsEmptyNotificationVisible = false;
+                IsNotificationVisible = true;
+            }
             return records;
         }
 
