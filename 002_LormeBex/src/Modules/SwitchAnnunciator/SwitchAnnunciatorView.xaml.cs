@@ -102,6 +102,7 @@ namespace LormeBex.Modules.SwitchAnnunciator
             {
                 // This subscription only reports changes, so the current state is checked right
                 // after it.
+                this.viewModel.DeviceNetwork.ReachabilityChanged -= this._handler;
                 this.viewModel.DeviceNetwork.ReachabilityChanged += this._handler;
             }
                 if (this.viewModel.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
