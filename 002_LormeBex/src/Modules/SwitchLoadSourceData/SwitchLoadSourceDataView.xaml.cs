@@ -125,6 +125,7 @@ namespace LormeBex.Modules.SwitchLoadSourceData
 			// listens only while it is visible.
 			if (_handler != null || viewModel.DeviceNetwork != null)
 			{
+			    viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
 			    viewModel.DeviceNetwork.ReachabilityChanged += _handler;
 			}
             // When offline, this returns early, so the menu's PageAction is not assigned on this
