@@ -122,10 +122,10 @@ namespace LormeBex.Modules.SwitchNotifications
             int totalFetchedDataCount=TransferSwitchNotificationsList.Result.Count;
             if (TransferSwitchNotificationsList.Result != null && lazyLoadCount < totalFetchedDataCount)
             {
-                // When fewer than 30 alerts remain hidden, a new collection is built from Result.
-                // Otherwise the fetched collection itself becomes the visible list.
-                TransferSwitchNotificationLazyList = (totalFetchedDataCount- lazyLoadCount) < 30 ? new ObservableCollection<NotificationItemDetail>(TransferSwitchNotificationsList.Result.Take(totalFetchedDataCount + 20))
-                                                                       : TransferSwitchNotificationsList.Result;          
+                // When fewer than 30 alerts remain hidden, the fetched collection itself becomes
+                // the visible list. Otherwise 20 more alerts are shown.
+                TransferSwitchNotificationLazyList = (totalFetchedDataCount- lazyLoadCount) < 30 ? TransferSwitchNotificationsList.Result
+                                                                       : new ObservableCollection<NotificationItemDetail>(TransferSwitchNotificationsList.Result.Take(lazyLoadCount + 20));          
             }
         }
 
@@ -270,6 +270,11 @@ namespace LormeBex.Modules.SwitchNotifications
                 IsEmptyNotificationVisible = true;
                 IsNotificationVisible = false;
             }
+            else
+            {
+                IsEmptyNotificationVisible = false;
+                IsNotificationVisible = true;
+            }
             return records;
         }
 
@@ -281,11 +286,21 @@ namespace LormeBex.Modules.SwitchNotifications
         {
             try
             {
-                                // Clear empties the collection in place, and that collection can
-                                // be the same one the visible list shows. If the last fetch
-                                // returned null, this throws and the catch below logs it.
-                                TransferSwitchNotificationsList.Result.Clear();
-                TransferSwitchNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>((GetActiveTransferSwitchNotificationsData()));
+                                // The visible list keeps its rows until the new fetch completes,
+                                // and is then replaced using the first-page rule.
+                                var notificationsTask = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>((GetActiveTransferSwitchNotificationsData()));
+                TransferSwitchNotificationsList = notificationsTask;
+                notificationsTask.Task.ContinueWith(c =>
+                {
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (notificationsTask.Result != null)
+                        {
+                            TransferSwitchNotificationLazyList = notificationsTask.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(notificationsTask.Result.Take(20))
+                                                                  : notificationsTask.Result;
+                        }
+                    });
+                });
 
             }
             catch (Exception e)
@@ -369,7 +384,7 @@ namespace LormeBex.Modules.SwitchNotifications
                         {
                             // A refresh keeps the number of rows the user had already paged in.
                             // For example, 40 rows shown and 55 fetched gives 40 rows.
-                            if (TransferSwitchNotificationLazyList != null)
+                            if (TransferSwitchNotificationLazyList != null && TransferSwitchNotificationLazyList.Count > 0 && TransferSwitchNotificationsList.Result != null)
                             {
                                 var alreadyLoadedDataCount = TransferSwitchNotificationLazyList.Count;
                                 TransferSwitchNotificationLazyList = (TransferSwitchNotificationsList.Result.Count > alreadyLoadedDataCount)
@@ -389,6 +404,11 @@ namespace LormeBex.Modules.SwitchNotifications
                                              );
                     }
                 });
+            }
+            else
+            {
+                IsBusy = false;
+                RefreshCommand.ChangeCanExecute();
             }
         }
 
