@@ -727,7 +727,7 @@ namespace LormeBex.ViewModel
                 var status = await App.User.Assets.GetDetailAsync(AssetId);
                 // Nfpa110 is read as a comma-separated list. Spaces are removed before splitting,
                 // so "Low Fuel, NotInAuto" becomes "LowFuel" and "NotInAuto".
-                var nfpaValue = status.LastTelemetry.Properties.FirstOrDefault(x => x.Name.Equals("Nfpa110", StringComparison.CurrentCultureIgnoreCase));
+                var nfpaValue = status.LastTelemetry?.Properties.FirstOrDefault(x => x.Name.Equals("Nfpa110", StringComparison.CurrentCultureIgnoreCase));
 
                 if (nfpaValue != null)
                 {
@@ -1153,9 +1153,8 @@ namespace LormeBex.ViewModel
                 App.ExceptionHandlerDatabase.Save(exceptionModel);
                 App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);
                 SetAllCommandButtons(false);
-                // A rethrow from an async void method goes to the synchronization context, not to
-                // the caller. The buttons are already disabled before that.
-                throw;
+                // The failure is logged and the buttons stay disabled; nothing is rethrown from
+                // this async void method.
             }
         }
 
