@@ -1019,10 +1019,10 @@ namespace LormeBex.ViewModel
                 }
                 else
                 {
-                    // This compares against a literal English string, while ArrowGenSetButtonText
-                    // is set from the resources "Start_Generator" or "Stop_Generator". Any other
+                    // This compares against the localized "Start_Generator" resource, the same one
+                    // ArrowGenSetButtonText is set from ("Start_Generator" or "Stop_Generator"). Any other
                     // text is treated as stop.
-                    if (ArrowGenSetButtonText.Equals("Start Generator"))
+                    if (ArrowGenSetButtonText.Equals(Helper.Common.GetResourceData.GetResourceValueFromGenSetData("Start_Generator")))
                     {
                         dService.PasscodePopup(AssetId, AssetName, AssetKind, ArrowCommands.StartGenset(), changeButtonTextArrow);
                     }
@@ -1323,6 +1323,7 @@ namespace LormeBex.ViewModel
                 // lets the next toggle open a new alert.
                 dialogService?.DismissAlert();
                 dialogService = null;
+                isBackendStandByUpdate = false;
             }
         }
 
