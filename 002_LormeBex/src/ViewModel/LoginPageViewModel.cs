@@ -275,7 +275,7 @@ namespace LormeBex.ViewModel
                     });
                 }
 
-                else if (!IsFirstColaLogin && auth == null)
+                else if (auth == null)
                 {
                     
                    LoginVisible = true;
@@ -406,9 +406,9 @@ namespace LormeBex.ViewModel
             {
                 App.User.Profile.GetProfileAsync().ContinueWith(t =>
                 {
-                    // IsCompleted is also true for faulted and cancelled tasks. In those cases
-                    // t.Result throws inside the continuation, which is not caught here.
-                    if (t.IsCompleted)
+                    // Faulted and cancelled requests are handled separately below, so t.Result is
+                    // read only when the request succeeded.
+                    if (t.IsCompleted && !t.IsFaulted && !t.IsCanceled)
                     {
                         // The profile's Language enum value is used as an index into
                         // ProfileListArray. Its position in LangugaeArrayConvereter gives the
@@ -449,6 +449,18 @@ namespace LormeBex.ViewModel
                             });
 
                         }
+                    }
+                    else
+                    {
+                        LoginVisible = true;
+                        if (t.Exception != null)
+                        {
+                            App.DataAnalyticsServiceHandle.SendErrors(t.Exception, System.DateTime.Now);
+                        }
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            App.signOut(Device.OS);
+                        });
                     }
                 });
 
