@@ -182,7 +182,7 @@ namespace LormeBex.ViewModel
                 // load.
                 if (IsOnlyChild)
                 {
-                    if (OldSelectedAcc == null || OldSelectedAcc.Id.CompareTo(value.Id) == 0)
+                    if (OldSelectedAcc == null || value == null || OldSelectedAcc.Id.CompareTo(value.Id) == 0)
                     {
                         return;
                     }
