@@ -1270,7 +1270,7 @@ namespace LormeBex.ViewModel
                     }
 
                     decimal resultValues;
-                    if (decimal.TryParse(SensorValue, out resultValues))
+                    if (decimal.TryParse(SensorValue, NumberStyles.Number, new CultureInfo("en-US"), out resultValues))
                     {
                         // "true" and "false" never parse as decimal, so this check cannot fail
                         // inside this branch. Boolean values are handled by the else-if below.
@@ -1281,7 +1281,7 @@ namespace LormeBex.ViewModel
                             // The value is rounded to two decimal places, then the unit suffix is
                             // added. For example, "12.3456" for batteryvoltage becomes "12.35"
                             // plus the volt unit. Properties with no unit entry get no suffix.
-                            sensorDetail.SensorValue = Math.Round(Convert.ToDecimal(arrowSite.Value), 2).ToString();
+                            sensorDetail.SensorValue = Math.Round(resultValues, 2).ToString();
 
                             string units;
                             this.DataUnitDictionary.TryGetValue(arrowSite.Name.ToLower(), out units);
@@ -1316,7 +1316,7 @@ namespace LormeBex.ViewModel
                     {
                         SensorDetail sensorDetail2 = new SensorDetail();
                         sensorDetail2.SensorProperty = sensorProperty;
-                        if (((string)arrowSite.Value).ToString().ToLower().Equals("true"))
+                        if (SensorValue.Equals("true") || SensorValue.Equals("active"))
                         {
                             sensorDetail2.SensorValue = GetResourceData.GetResourceValueFromSensorData("Active");
                         }
@@ -1570,6 +1570,7 @@ namespace LormeBex.ViewModel
             }
             catch (Exception ex)
             {
+                this.IsSingleSiteBusy = false;
                 App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);          
             }
         }
