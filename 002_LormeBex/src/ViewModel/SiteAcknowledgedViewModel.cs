@@ -172,12 +172,17 @@ namespace LormeBex.ViewModel
                         counter++;
                     }
                 }
-                // With no acknowledged events the empty-state view is switched on; the flags are
-                // never switched back on a later non-empty load.
+                // With no acknowledged events the empty-state view is switched on; otherwise the
+                // list view is shown again.
                 if (siteNotificationList.Count == 0)
                 {
                     IsEmptyNotificationVisible = true;
                     IsNotificationVisible = false;
+                }
+                else
+                {
+                    IsEmptyNotificationVisible = false;
+                    IsNotificationVisible = true;
                 }
                 // The "Updated_at" text is joined to the format "{0:hh:mm:ss tt}" before
                 // formatting, so any braces in that text would be read as format items.
@@ -262,7 +267,8 @@ namespace LormeBex.ViewModel
             IsBusy = true;
             RefreshCommand.ChangeCanExecute();
             // this condition is checkig if internet connection is not available then not to fetch data because it will through the exception
-            if (!(ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) && IsErrorVisible))
+            if (!(ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) && IsErrorVisible)
+                || !DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
             {
                 IsErrorVisible = false;
                 SiteNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(SiteNotificationsData());
