@@ -155,9 +155,9 @@ namespace LormeBex.ViewModel
             IsBusy = true;
             RefreshCommand.ChangeCanExecute();
 
-            // While the connection error is the one on screen, a refresh does nothing; only a
-            // server error or no error at all lets a reload start.
-            if (!ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) || !IsErrorVisible)
+            // While the connection error is the one on screen, a refresh does nothing until the
+            // network is reachable again; a server error or no error at all lets a reload start.
+            if (!ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) || !IsErrorVisible || !DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
             {
                 IsErrorVisible = false;
 
@@ -175,7 +175,7 @@ namespace LormeBex.ViewModel
                         // UI thread.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            if (SiteNotificationLazyList != null && SiteNotificationsList.Result != null)
+                            if (SiteNotificationLazyList != null && SiteNotificationLazyList.Count > 0 && SiteNotificationsList.Result != null)
                             {
                                 // Keeps as many rows as were shown before the refresh, so the list
                                 // does not shrink back to the first page; the full result is used
@@ -196,6 +196,11 @@ namespace LormeBex.ViewModel
 
                     }
                 });
+            }
+            else
+            {
+                IsBusy = false;
+                RefreshCommand.ChangeCanExecute();
             }
 
         }
@@ -222,8 +227,7 @@ namespace LormeBex.ViewModel
 
         /// <summary>
         /// Called as the user scrolls. A gap of fewer than 30 rows between the shown rows and all
-        /// rows takes dataCount + 20, which is always every row; a gap of 30 or more shows the full
-        /// result at once.
+        /// rows shows the full result; a gap of 30 or more shows 20 more rows.
         /// </summary>
         public void LoadMoreData()
         {
@@ -233,7 +237,7 @@ namespace LormeBex.ViewModel
             int dataCount = SiteNotificationsList.Result != null ? SiteNotificationsList.Result.Count : 0;
             if (SiteNotificationsList.Result != null && lazyCount < dataCount)
             {
-                SiteNotificationLazyList = (dataCount - lazyCount) < 30 ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(dataCount + 20)) : SiteNotificationsList.Result;
+                SiteNotificationLazyList = (dataCount - lazyCount) < 30 ? SiteNotificationsList.Result : new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(lazyCount + 20));
             }
         }
 
@@ -283,14 +287,28 @@ namespace LormeBex.ViewModel
         }
 
         /// <summary>
-        /// The handler is not attached to the new NotifyTaskCompletion here, so IsBusy and the
-        /// shown rows are not updated by this reload. Result is null after a failed or offline
-        /// load, so Clear then throws.
+        /// The handler is attached to the new NotifyTaskCompletion here, so IsBusy and the
+        /// shown rows are updated by this reload. Result is null after a failed or offline
+        /// load, so Clear is then skipped.
         /// </summary>
         private void AcknowledgeEvent(SiteEventAcknowledgedMessage obj)
         {
-            SiteNotificationsList.Result.Clear();
+            SiteNotificationsList.Result?.Clear();
             SiteNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(SiteNotificationsData());
+            SiteNotificationsList.PropertyChanged += SiteNotificationsList_PropertyChanged;
+            SiteNotificationsList.Task.ContinueWith(a =>
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (SiteNotificationsList.Result != null)
+                    {
+                        var lazyCount = SiteNotificationLazyList != null ? SiteNotificationLazyList.Count : 0;
+                        SiteNotificationLazyList = lazyCount > 0
+                            ? (SiteNotificationsList.Result.Count > lazyCount ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(lazyCount)) : SiteNotificationsList.Result)
+                            : (SiteNotificationsList.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(20)) : SiteNotificationsList.Result);
+                    }
+                });
+            });
         }
 
 
@@ -401,12 +419,17 @@ namespace LormeBex.ViewModel
                     siteNotify.Add(notification);
                     rowCount++;
                 }
-                // An empty result swaps the list for the empty-state view; nothing here switches
-                // it back once rows appear again.
+                // An empty result swaps the list for the empty-state view; it is switched back
+                // once rows appear again.
                 if (siteNotify.Count == 0)
                 {
                     IsEmptyNotificationVisible = true;
                     IsNotificationVisible = false;
+                }
+                else
+                {
+                    IsEmptyNotificationVisible = false;
+                    IsNotificationVisible = true;
                 }
 
                 UpdateTime = string.Format(AppData.ResourceManager.GetString("Updated_at", new CultureInfo(App.LanguagePreference)) + "{0:hh:mm:ss tt}", DateTime.Now);
