@@ -181,8 +181,8 @@ namespace LormeBex.ViewModel
                 }
                 else
                 {
-                    // The fetch and filtering run on a pool thread, so the bound properties set
-                    // inside this block are raised from that thread.
+                    // The fetch and filtering run on a pool thread; the list, visibility and time
+                    // properties for the result are set on the main thread.
                     return await Task.Run(async () =>
                      {
                          var sitesData = await GetSiteRecords();
@@ -241,6 +241,8 @@ namespace LormeBex.ViewModel
                          }
                          // No matching sites shows the empty-state stack. The old grouped list is
                          // kept and is not cleared.
+                         Device.BeginInvokeOnMainThread(() =>
+                         {
                          if (DashboardAssetDetails.Count == 0)
                          {
                              IsStackVisible = true;
@@ -248,6 +250,7 @@ namespace LormeBex.ViewModel
                          }
                          else
                          {
+                             IsStackVisible = false;
                              IsListVisible = true;
                              // Sites are sorted by name before grouping, so each account group
                              // lists its sites alphabetically.
@@ -261,6 +264,7 @@ namespace LormeBex.ViewModel
                          // The time uses a 12-hour clock with AM/PM, for example "03:07:09 PM",
                          // added after the localized prefix.
                          UpdateTime = String.Format(Helpers.ResourceData.AppData.ResourceManager.GetString("Updated_at", new System.Globalization.CultureInfo(App.LanguagePreference)) + "{0:hh:mm:ss tt}", DateTime.Now);
+                         });
 
                         //// Local Analytics For siteStatus details page
                         long TimeEnd = DateTime.Now.Ticks;
