@@ -57,7 +57,7 @@ namespace LormeBex.Views
             menucontrol.IsVisible = false;
             menucontrol.PageName = PageIdentifier.ActiveTransferSwitch;
 
-            transferSwitchData = new ActiveTransferSwitchViewModel(assetDetails, PageIdentifier.ActiveTransferSwitchData, AssetType.ATS);
+            transferSwitchData = new ActiveTransferSwitchViewModel(assetDetails, PageIdentifier.ActiveTransferSwitchData, assetType);
             transferSwitchData.IsNotificationVisible = false;
             transferSwitchData.IsNamePlateVisible = false;
             transferSwitchData.IsTransferSwitchDataVisible = true;
@@ -121,8 +121,8 @@ namespace LormeBex.Views
                 }
                 else
                 {
-                    // ErrorHeader must be non-null here or Equals throws.
-                    if (transferSwitchData.ErrorHeader.Equals(GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")))
+                    // ErrorHeader may still be null here, so the static comparison is used.
+                    if (string.Equals(transferSwitchData.ErrorHeader, GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")))
                     {
                         RefreshDataOnNetworkChange();
                     }
