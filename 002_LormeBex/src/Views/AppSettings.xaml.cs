@@ -227,7 +227,12 @@ namespace LormeBex.Views
             if (!viewModel.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
             {
                 GetSettingsData();
-                await GetUserNameAsync();
+                AccountDetails = await App.User.Profile.GetProfileAsync();
+                if (AccountDetails != null)
+                {
+                    SetPrefferedAccount();
+                    await GetUserNameAsync();
+                }
             }
             else
                 viewModel.IsErrorVisible = true;
