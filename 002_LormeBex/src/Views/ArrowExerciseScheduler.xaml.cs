@@ -212,8 +212,9 @@ namespace LormeBex.Views
             if (Device.OS == TargetPlatform.Android)
             {
                 // The pickers start hidden and outside the layout; they are added here so that
-                // Focus can open the native selection dialog. Each tap adds the same picker again.
-                MainLayout.Children.Add(DaysPicker);
+                // Focus can open the native selection dialog. A picker already in the layout is not added again.
+                if (!MainLayout.Children.Contains(DaysPicker))
+                    MainLayout.Children.Add(DaysPicker);
 
                 // On Android, enabling and focusing are queued on the main thread so they run
                 // after the picker has been added to the layout.
@@ -225,7 +226,8 @@ namespace LormeBex.Views
             }
             else
             {
-                MainLayout.Children.Add(DaysPicker);
+                if (!MainLayout.Children.Contains(DaysPicker))
+                    MainLayout.Children.Add(DaysPicker);
 
                 // On iOS, a picker that is already focused is not focused again, so the dialog is
                 // not reopened.
@@ -244,7 +246,8 @@ namespace LormeBex.Views
             if (Device.OS == TargetPlatform.Android)
             {
 
-                MainLayout.Children.Add(TimeOptionPicker);
+                if (!MainLayout.Children.Contains(TimeOptionPicker))
+                    MainLayout.Children.Add(TimeOptionPicker);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     TimeOptionPicker.IsEnabled = true;
@@ -259,7 +262,8 @@ namespace LormeBex.Views
             if (!exerciseSchedulerViewModel.IsArrowExcerciseScheduleEnabled) return;
             if (Device.OS == TargetPlatform.Android)
             {
-                MainLayout.Children.Add(ReccurencePicker);
+                if (!MainLayout.Children.Contains(ReccurencePicker))
+                    MainLayout.Children.Add(ReccurencePicker);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -269,7 +273,8 @@ namespace LormeBex.Views
             }
             else
             {
-                MainLayout.Children.Add(ReccurencePicker);
+                if (!MainLayout.Children.Contains(ReccurencePicker))
+                    MainLayout.Children.Add(ReccurencePicker);
 
                 if (!ReccurencePicker.IsFocused)
                 {
