@@ -723,10 +723,17 @@ namespace LormeBex.Views
             }
 
             IsSingleSiteBusy = true;
-            // The preferred-account check comes first so the auth token is renewed and
-            // App.profileInfo is current before any site data is requested.
-            await PreferredAccountCheck();
-            await refreshAllData();
+            try
+            {
+                // The preferred-account check comes first so the auth token is renewed and
+                // App.profileInfo is current before any site data is requested.
+                await PreferredAccountCheck();
+                await refreshAllData();
+            }
+            catch (Exception ex)
+            {
+                App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);
+            }
             Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
                 IsSingleSiteBusy = false;
@@ -742,8 +749,15 @@ namespace LormeBex.Views
             }
 
             SiteStatusIsBusy = true;
-            await PreferredAccountCheck();
-            await refreshAllData();
+            try
+            {
+                await PreferredAccountCheck();
+                await refreshAllData();
+            }
+            catch (Exception ex)
+            {
+                App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);
+            }
             Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
                 SiteStatusIsBusy = false;
@@ -788,12 +802,15 @@ namespace LormeBex.Views
                 // this one finished supplies the result shown.
                 CardViews = DummyCardViews;
                 SiteDetailsList = CardViews.Result;
-                // Sorting by site name before grouping keeps each account group in site-name
-                // order; groups appear in the order their first site is met.
-                var sorted = from SiteDetail in SiteDetailsList.OrderBy(sd => sd.SiteName)
-                             group SiteDetail by SiteDetail.AccountName into siteGroup
-                             select new Grouping<string, SiteDetails>(siteGroup.Key, siteGroup);
-                GroupedSiteList = new ObservableCollection<Grouping<string, SiteDetails>>(sorted);
+                if (SiteDetailsList != null)
+                {
+                    // Sorting by site name before grouping keeps each account group in site-name
+                    // order; groups appear in the order their first site is met.
+                    var sorted = from SiteDetail in SiteDetailsList.OrderBy(sd => sd.SiteName)
+                                 group SiteDetail by SiteDetail.AccountName into siteGroup
+                                 select new Grouping<string, SiteDetails>(siteGroup.Key, siteGroup);
+                    GroupedSiteList = new ObservableCollection<Grouping<string, SiteDetails>>(sorted);
+                }
                 DummyCardViews.PropertyChanged -= SetCardview;
             }
 
