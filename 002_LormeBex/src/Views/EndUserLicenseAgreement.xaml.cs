@@ -39,8 +39,8 @@ namespace LormeBex.Views
 
             t_C_PrivacyVM.getTerms_Condition().ContinueWith(t =>
             {
-                // IsCompleted is also true for faulted or cancelled tasks; reading Result then
-                // throws inside the main-thread callback, not in this try block.
+                // IsCompleted is also true for faulted or cancelled tasks; the main-thread callback
+                // checks for those before reading Result, since it runs outside this try block.
                 if (t.IsCompleted)
                 {
                     try
@@ -49,7 +49,7 @@ namespace LormeBex.Views
                         // continuation runs on a pool thread.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            if (t.Result != null)
+                            if (!t.IsFaulted && !t.IsCanceled && t.Result != null)
                             {
                                 webView.Source = new HtmlWebViewSource
                                 {
@@ -58,7 +58,7 @@ namespace LormeBex.Views
                             }
                             else
                             {
-                               // A null result is treated as a failed fetch.
+                               // A null result, fault or cancellation is treated as a failed fetch.
                                t_C_PrivacyVM.HandleNegativeScenarios();
                             }
                         });
