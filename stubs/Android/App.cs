@@ -183,6 +183,15 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
 
+        public event EventHandler CancelEvent;
+
+        /// <summary>Closes the dialog as the back key does, telling its cancel listeners.</summary>
+        public void Cancel()
+        {
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+            Dismiss();
+        }
+
         public void SetCanceledOnTouchOutside(bool cancel) { }
 
         public void Dispose() { }

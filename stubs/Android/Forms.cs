@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android (Forms.Init, FormsApplicationActivity, the renderer base classes)
 // over the real Xamarin.Forms core: it runs the Forms app on the device's UI thread, shows Page.DisplayAlert as
-// a dialog on the device screen, as it does a focused picker's choices, and opens Device.OpenUri addresses in
+// a dialog on the device screen (cancelling it answers false), as it does a focused picker's choices, and opens Device.OpenUri addresses in
 // another app. Nothing is drawn: native sizes are empty and renderers build their views for no screen.
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ namespace Xamarin.Forms
                     if (arguments.Accept != null)
                         builder.SetPositiveButton(arguments.Accept, (s, e) => arguments.SetResult(true));
                     builder.SetNegativeButton(arguments.Cancel, (s, e) => arguments.SetResult(false));
-                    builder.Show();
+                    builder.Show().CancelEvent += (s, e) => arguments.SetResult(false);
                 });
                 IsInitialized = true;
             }

@@ -64,7 +64,7 @@ namespace Device
             ask?.TrySetResult(answer);
         }
 
-        /// <summary>The back key: closes the sign-in page or a cancelable dialog, else goes to the activity.</summary>
+        /// <summary>The back key: closes the sign-in page or cancels a cancelable dialog, else goes to the activity.</summary>
         public static void Back()
         {
             if (signIn != null)
@@ -72,7 +72,7 @@ namespace Device
             else if (DeviceScreen.Dialogs.LastOrDefault() is AlertDialog dialog)
             {
                 if (dialog.Cancelable)
-                    dialog.Dismiss();
+                    dialog.Cancel();
             }
             else
                 MainActivity.CurrentActivity?.OnBackPressed();

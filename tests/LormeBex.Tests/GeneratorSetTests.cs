@@ -100,6 +100,10 @@ namespace LormeBex.Tests
             var screen = Open("owner@northwind.example", "Riverside Clinic", "Clinic Generator");
             Assert.Contains(Lines("Fault", "S1ConnectedS1AvailableText"), screen);
 
+            Touch("tap GenSets FaultReset");
+            Assert.StartsWith("== GenSets ==", Touch("back")); // dismissing the prompt sends nothing
+            Assert.False(SpinWait.SpinUntil(() => Asset("Clinic Generator").Status == OperationalStatus.Normal, 2000));
+
             Assert.Contains("Send Fault Reset CommandClinic Generator?", Touch("tap GenSets FaultReset"));
             Touch("tap Send");
 

@@ -414,7 +414,7 @@ namespace LormeBex.Views
         }
 
         /// <summary>
-        /// Any exception from the dialog or the send is caught and discarded here, because an
+        /// Any exception from the dialog or the send is caught and reported here, because an
         /// exception escaping an async void handler would not reach the caller.
         /// </summary>
         public async void OnFaultResetClicked(object sender, EventArgs args)
@@ -423,7 +423,18 @@ namespace LormeBex.Views
             {
                 await DisplayfaultReset();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                ShowFaultResetFailed();
+            }
+        }
+
+        private void ShowFaultResetFailed()
+        {
+            service?.DismissAlert();
+            genSetData.ErrorHeader = GetResourceData.GetResourceValueFromAssetsData("ErrorHeader");
+            genSetData.ErrorText = GetResourceData.GetResourceValueFromAssetsData("ErrorText");
+            genSetData.IsErrorVisible = true;
         }
             /// <summary>
             /// On iOS the result arrives through the OKFaultAction and CancelFaultAction callbacks;
@@ -448,15 +459,15 @@ namespace LormeBex.Views
                 }
                 else if (Device.OS == TargetPlatform.Android)
                 {
-                    // DisplayAlert returns true for the accept button, which here is the cancel
-                    // text, so false means the user chose Send; only then is the alert shown and
+                    // DisplayAlert returns true for the accept button, which here is the Send
+                    // text, so true means the user chose Send; only then is the alert shown and
                     // the command sent.
-                    bool answer = await DisplayAlert(null, faultResetMessageText, cancelTxt, successTxt);
-                    if (!answer)
+                    bool answer = await DisplayAlert(null, faultResetMessageText, successTxt, cancelTxt);
+                    if (answer)
                     {
                         service = DependencyService.Get<IDialogService>();
                     service.Alert(GetResourceData.GetResourceValueFromAppData("Notification_Message4") + GetResourceData.GetResourceValueFromAppData("Notification_Message5") + AssetName, 800);
-                        await ExecuteFaultReset(answer );
+                        await ExecuteFaultReset(!answer );
                     }
                 }
             }
@@ -464,9 +475,15 @@ namespace LormeBex.Views
         private async void OKFaultAction()
         {
             service.Alert(GetResourceData.GetResourceValueFromAppData("Notification_Message4") + GetResourceData.GetResourceValueFromAppData("Notification_Message5") + AssetName, 800);
-            // Passes false because ExecuteFaultReset sends only when its argument is false,
-            // matching the Android path where false means Send was chosen.
-            await ExecuteFaultReset(false);
+            // Passes false because ExecuteFaultReset sends only when its argument is false.
+            try
+            {
+                await ExecuteFaultReset(false);
+            }
+            catch (Exception)
+            {
+                ShowFaultResetFailed();
+            }
         }
 
         private void CancelFaultAction()
@@ -485,13 +502,13 @@ namespace LormeBex.Views
             {
                 List<CommandModel> availableCommands = await App.User.Assets.GetAvailableCommandsAsync(AssetId);
                 // Index 2 is the third available command; with fewer than three entries this
-                // throws, and OnFaultResetClicked swallows the exception, so nothing is sent and
-                // the user sees no error.
+                // throws, and the caller closes the progress alert and shows the error, so
+                // nothing is sent.
                 await App.User.Assets.SendCommandAsync(AssetId, availableCommands[2]);
                 if (service != null)
                 {
-                    // Closes the progress alert opened before the send; it stays open if either
-                    // awaited call throws.
+                    // Closes the progress alert opened before the send; if either awaited call
+                    // throws, the caller closes it.
                     service.DismissAlert();
                 }
 
