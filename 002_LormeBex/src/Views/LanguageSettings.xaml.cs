@@ -109,7 +109,7 @@ namespace LormeBex.Views
             // UI-only refresh: SelectedIndex and App.IsLanguageChanged are left as they are.
             if (isSettingUI)
             {
-                this.setImages(istrue);
+                this.setImages(istrue, true);
             }
             else if (LanguageSettings.SelectedIndex != option)
             {
@@ -133,8 +133,8 @@ namespace LormeBex.Views
         }
 
         /// <summary>
-        /// isSettingUI is never passed by the callers shown, so every call from this page sends the
-        /// App.ReLoad message, including the UI-only refreshes.
+        /// isSettingUI is passed only by the UI-only refreshes, which skip the App.ReLoad message;
+        /// every other call from this page sends it.
         /// </summary>
         private void setImages(bool[] array, bool isSettingUI = false)
         {
