@@ -85,13 +85,22 @@ namespace LormeBex.Views
         }
 
         /// <summary>
+        /// Called when disappearing.
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            if (DeviceNetwork != null)
+                DeviceNetwork.ReachabilityChanged -= _handler;
+        }
+
+        /// <summary>
         /// Called when appearing.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            // The subscription is added on every appearance, so the handler is attached once more
-            // each time the page reappears.
+            // The subscription is added on every appearance and removed in OnDisappearing.
             if (_handler != null || DeviceNetwork != null)
             {
                 DeviceNetwork.ReachabilityChanged += _handler;
@@ -338,6 +347,7 @@ namespace LormeBex.Views
         {
             if (index == 0)
             {
+                App.IsPreferredAccountChanged = false;
                 SetAccountSelectedUI(SelectedAccount);
                 App.delegatedMethod = null;
             }
@@ -447,7 +457,8 @@ namespace LormeBex.Views
                         // After the swap, SelectedAcc points to the old account. IsSelected is
                         // then set on that old account, not on the one the user picked.
                         preferredAccVM.SelectedAcc = preferredAccVM.OldSelectedAcc;
-                        preferredAccVM.SelectedAcc.IsSelected = true;
+                        if (preferredAccVM.SelectedAcc != null)
+                            preferredAccVM.SelectedAcc.IsSelected = true;
                     }
 
                     preferredAccVM.IsNewSelected = false;
