@@ -170,7 +170,7 @@ namespace LormeBex.Views
             else
             {
                 // A banner left from an earlier offline state goes through
-                // RefreshDataOnNetworkChange instead of loading data.
+                // RefreshDataOnNetworkChange, which hides it and loads the data.
                 if (singleSiteData.IsErrorVisible)
                 {
                     RefreshDataOnNetworkChange();
@@ -185,8 +185,8 @@ namespace LormeBex.Views
         }
 
         /// <summary>
-        /// On this page this only hides the banner or shows it again; it never calls GetData, so
-        /// assets are not reloaded when the network returns.
+        /// On this page this hides the banner and loads the assets through GetData when the
+        /// network is reachable, or shows the banner again otherwise.
         /// </summary>
         private void RefreshDataOnNetworkChange()
         {
@@ -194,6 +194,10 @@ namespace LormeBex.Views
             if (singleSiteData.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
             {
                 singleSiteData.IsErrorVisible = true;
+            }
+            else
+            {
+                GetData();
             }
                 
         }
@@ -209,8 +213,7 @@ namespace LormeBex.Views
                 // progress and result.
                 singleSiteData.SingleSite = new NotifyTaskCompletion<ObservableCollection<SingleAssetDetails>>(singleSiteData.LoadAssetsData());
             }
-            // base.OnAppearing runs only on this path, so the offline path and the refresh path
-            // skip the base call.
+            // base.OnAppearing runs only on this path, so the offline path skips the base call.
             base.OnAppearing();
         }
 
