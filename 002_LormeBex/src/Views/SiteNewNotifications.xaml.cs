@@ -351,7 +351,7 @@ namespace LormeBex.Views
                 {
                     switch (args.StatusType)
                     {
-                        case GestureStatus.Started:
+                        case GestureStatus.Running:
                             {
                                 try
                                 {
@@ -420,8 +420,8 @@ namespace LormeBex.Views
                                 }
                                 catch (Exception) { }
                             }
-                            // Only the Started state is handled, so TotalX and TotalY are read at
-                            // the start of the pan.
+                            // Only the Running state is handled, so TotalX and TotalY are read
+                            // while the pan moves.
                             break;
                     }
                 }
