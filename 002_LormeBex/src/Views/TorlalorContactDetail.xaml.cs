@@ -68,7 +68,7 @@ namespace LormeBex.Views
             }
             set
             {
-                IsAddress2Visible = value;
+                OnPropertyChanged(nameof(IsAddress2Visible));
             }
         }
         /// <summary>
@@ -88,6 +88,8 @@ namespace LormeBex.Views
         {
             // The placeholder is compared in the current language preference. Only a real number
             // gets a tap gesture; otherwise the label turns black so it does not look tappable.
+            this.stackCall.GestureRecognizers.Clear();
+            this.stackEmail.GestureRecognizers.Clear();
             if (!viewModel.PhoneNumber.Equals(LormeBex.Helper.ResourceData.AssetsData.ResourceManager.GetString("NotAvailable", new System.Globalization.CultureInfo(App.LanguagePreference))))
                 this.stackCall.GestureRecognizers.Add(new TapGestureRecognizer
                 {
@@ -110,6 +112,8 @@ namespace LormeBex.Views
             // When the network is lost, the connection error is shown. When it returns, the banner
             // is cleared only if its header is the connection header, so an error of another kind
             // stays visible.
+            if (this._handler == null)
+            {
             this._handler = (param) =>
             {
                 if (param.Equals(Helper.Enum.NetworkStatus.NotReachable))
@@ -126,6 +130,11 @@ namespace LormeBex.Views
                     }
                 }
             };
+            if (viewModel.DeviceNetwork != null)
+            {
+                this.viewModel.DeviceNetwork.ReachabilityChanged += this._handler;
+            }
+            }
         }
         ///<summary>
         /// Performs Dial Action.
@@ -294,8 +303,8 @@ namespace LormeBex.Views
         }
         private void GetNetworkHandler()
         {
-            // With ||, this block is entered whenever either value is non-null.
-            if (this._handler != null || viewModel.DeviceNetwork != null)
+            // This block is entered only when both values are non-null.
+            if (this._handler != null && viewModel.DeviceNetwork != null)
             {
                 this.viewModel.DeviceNetwork.ReachabilityChanged += this._handler;
             }
