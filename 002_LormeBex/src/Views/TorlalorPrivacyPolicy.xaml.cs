@@ -64,13 +64,14 @@ namespace LormeBex.Views
                 {
                     try
                     {
+                        var result = t.Result;
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            if (t.Result != null)
+                            if (result != null)
                             {
                                 this.webView.Source = new HtmlWebViewSource()
                                 {
-                                    Html = Constants.header + t.Result.ToString() + Constants.footer
+                                    Html = Constants.header + result.ToString() + Constants.footer
                                 };
                             }
                             else
