@@ -126,17 +126,31 @@ namespace LormeBex.Views
                 if (!unitmeasure.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
                 {
                     App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_SETTINGS__CHANGE_UOM, EventActions.Metric);
+                    var previousUseMetric = InfoModel.UseMetric;
                     InfoModel.UseMetric = true;
+                    // The callback runs and the check mark changes only after the save succeeds. If
+                    // PutProfileAsync throws, the previous value is restored and the error is logged.
+                    try
+                    {
+                        // The token refresh is awaited before the save, so the put is sent with a
+                        // current token.
+                        await App.UpdateAuthTokenIfExpired();
+                        await App.User.Profile.PutProfileAsync(InfoModel);
+                    }
+                    catch (Exception)
+                    {
+                        InfoModel.UseMetric = previousUseMetric;
+                        App.ExceptionHandlerDatabase.Save(new ExceptionModel
+                        {
+                            ExceptionOrigin = "UnitOfMeasure:OnMetricClicked",
+                            ExceptionMessage = "Exception occured while saving Units",
+                            TimeStamp = DateTime.Now
+                        });
+                        return;
+                    }
                     metricimage.IsVisible = true;
                     imperialimage.IsVisible = false;
-                    // The callback runs and the check mark changes before the save is awaited. If
-                    // PutProfileAsync throws, the caller already holds the new value while the
-                    // profile does not.
                     this.action.Invoke(true);
-                    // The token refresh is awaited before the save, so the put is sent with a
-                    // current token.
-                    await App.UpdateAuthTokenIfExpired();
-                    await App.User.Profile.PutProfileAsync(InfoModel);
                 }
             }
         }
@@ -148,13 +162,29 @@ namespace LormeBex.Views
                 if (!unitmeasure.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
                 {
                     App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_SETTINGS__CHANGE_UOM, EventActions.Imperial);
+                    var previousUseMetric = InfoModel.UseMetric;
                     InfoModel.UseMetric = false;
                     var viewmodel = new UnitsOfMeasureViewModel();
+                    // As for metric, the check mark and callback follow a successful save only.
+                    try
+                    {
+                        await App.UpdateAuthTokenIfExpired();
+                        await App.User.Profile.PutProfileAsync(InfoModel);
+                    }
+                    catch (Exception)
+                    {
+                        InfoModel.UseMetric = previousUseMetric;
+                        App.ExceptionHandlerDatabase.Save(new ExceptionModel
+                        {
+                            ExceptionOrigin = "UnitOfMeasure:OnImperialClicked",
+                            ExceptionMessage = "Exception occured while saving Units",
+                            TimeStamp = DateTime.Now
+                        });
+                        return;
+                    }
                     imperialimage.IsVisible = true;
                     metricimage.IsVisible = false;
                     this.action.Invoke(false);
-                    await App.UpdateAuthTokenIfExpired();
-                    await App.User.Profile.PutProfileAsync(InfoModel);
                 }
             }
         }
