@@ -98,9 +98,16 @@ namespace LormeBex.Droid.DependencyService
                 {
                     // Runs only when the passcode matches; the command is sent and the callback
                     // then receives true for a start command.
-                    List<CommandModel> commandList = await App.User.Assets.GetAvailableCommandsAsync(AssetId);
-                    var commandResponse = await App.User.Assets.SendCommandAsync(AssetId, LocalCommand);
-                    _action.Invoke(LocalCommand.CommandString.ToLower().Contains("start"));
+                    try
+                    {
+                        List<CommandModel> commandList = await App.User.Assets.GetAvailableCommandsAsync(AssetId);
+                        var commandResponse = await App.User.Assets.SendCommandAsync(AssetId, LocalCommand);
+                        _action.Invoke(LocalCommand.CommandString.ToLower().Contains("start"));
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Debug.WriteLine(ex);
+                    }
                 }
                 else
                 {
@@ -238,11 +245,12 @@ namespace LormeBex.Droid.DependencyService
         }
 
         /// <summary>
-        /// Unlike the other two popups, this one has no shown-flag guard, so repeated calls stack
-        /// dialogs.
+        /// Unlike the other two popups, this one has no shown-flag guard; it returns while the
+        /// current dialog is still showing.
         /// </summary>
         private void CreateStartCoachMark()
         {
+            if (dialog != null && dialog.IsShowing) { return; }
             var view = LayoutInflater.From(MainActivity.CurrentActivity).Inflate(Resource.Layout.StartCoachMark, null);
             dialog = new Android.App.AlertDialog.Builder(MainActivity.CurrentActivity).Create();
             dialog.SetView(view);
