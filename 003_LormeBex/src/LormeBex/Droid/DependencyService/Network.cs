@@ -73,8 +73,8 @@ namespace LormeBex.Droid.DependencyService
         }
 
         /// <summary>
-        /// The returned task is created but not started, so awaiting it waits until a caller starts
-        /// it. The host and timeout are not used; the result reflects the active network's
+        /// The returned task is started when created, so awaiting it completes without a further
+        /// start. The host and timeout are not used; the result reflects the active network's
         /// connected state when the task is built.
         /// </summary>
         public Task<bool> IsReachable(string host, TimeSpan timeout)
@@ -86,14 +86,14 @@ namespace LormeBex.Droid.DependencyService
             {
                 // Captured now, so the task reports the state at call time, not at run time.
                 var isOnline = ni.IsConnected;
-                return new Task<bool>(() =>
+                return Task.Run(() =>
                 {
                     return isOnline;
                 });
             }
             else
             {
-                return new Task<bool>(() =>
+                return Task.Run(() =>
                 {
                     return false;
                 });
@@ -102,7 +102,7 @@ namespace LormeBex.Droid.DependencyService
 
         /// <summary>
         /// True only for a connected Wi-Fi network; the host and timeout are not used and the
-        /// returned task is unstarted.
+        /// returned task is already started.
         /// </summary>
         public Task<bool> IsReachableByWifi(string host, TimeSpan timeout)
         {
@@ -112,14 +112,14 @@ namespace LormeBex.Droid.DependencyService
             if (ni != null && ni.IsConnected)
             {
                 bool isWifi = ni.Type == ConnectivityType.Wifi;
-                return new Task<bool>(() =>
+                return Task.Run(() =>
                 {
                     return isWifi;
                 });
             }
             else
             {
-                return new Task<bool>(() =>
+                return Task.Run(() =>
                 {
                     return false;
                 });
