@@ -12,13 +12,15 @@ namespace LormeBex.Droid.DependencyService
     class TouchDialogService : IDialogService
     {
         ProgressDialog progressDialog;
+        int alertGeneration;
         static bool IsShowMessageVisible = false;
         AlertDialog.Builder confirmDlgBuilder;
         AlertDialog.Builder commonMessageBoxDlg;
 
         /// <summary>
-        /// Shows a non-cancellable spinner; timems is not used. Each call replaces the stored
-        /// dialog, so DismissAlert closes only the most recent one.
+        /// Shows a non-cancellable spinner; timems is not used. Each call closes the stored
+        /// dialog before it shows a new one, and a DismissAlert made before the posted work runs
+        /// keeps that work from showing it.
         /// </summary>
         public void Alert(string message, double timems = 0)
         {
@@ -26,8 +28,15 @@ namespace LormeBex.Droid.DependencyService
             {
                 // Dialogs must be created on the UI thread; the work is posted, so exceptions
                 // inside the lambda are not caught here.
+                int generation = System.Threading.Interlocked.Increment(ref alertGeneration);
                 MainActivity.CurrentActivity.RunOnUiThread(() =>
                 {
+                    progressDialog?.Dismiss();
+                    progressDialog = null;
+                    if (generation != System.Threading.Volatile.Read(ref alertGeneration))
+                    {
+                        return;
+                    }
                     progressDialog = new ProgressDialog(MainActivity.CurrentActivity);
                     progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
                     progressDialog.SetMessage(message);
@@ -52,10 +61,15 @@ namespace LormeBex.Droid.DependencyService
 
         public void DismissAlert()
         {
-            if (progressDialog != null)
+            System.Threading.Interlocked.Increment(ref alertGeneration);
+            MainActivity.CurrentActivity.RunOnUiThread(() =>
             {
-                progressDialog.Dismiss();
-            }
+                if (progressDialog != null)
+                {
+                    progressDialog.Dismiss();
+                    progressDialog = null;
+                }
+            });
         }
 
         /// <summary>
