@@ -99,6 +99,12 @@ namespace Android.Content
             return this;
         }
 
+        public Intent PutExtra(string name, string[] value)
+        {
+            Extras[name] = string.Join(", ", value);
+            return this;
+        }
+
         public Intent AddFlags(ActivityFlags flags)
         {
             Flags |= flags;

@@ -60,7 +60,7 @@ namespace LormeBex.Droid.Renderer
                     {
                         string toEmailAddr = url.Substring(7);
                         var emailIntent = new Intent(Intent.ActionSend);
-                        emailIntent.PutExtra(Intent.ExtraEmail, toEmailAddr);
+                        emailIntent.PutExtra(Intent.ExtraEmail, new string[] { toEmailAddr });
                         emailIntent.PutExtra(Intent.ExtraSubject, "T&C Queries");
                         emailIntent.SetType("message/rfc822");
                         MainActivity.CurrentActivity.StartActivity(emailIntent);
