@@ -100,18 +100,16 @@ namespace LormeBex.Modules.GeneratorSetNotifications
 
             if (GeneratorSetNotificationsList.Result != null && _genSetNotificationsLazyListCount < _generatorSetNotificationsListCount)
             {
-                // When fewer than 30 items remain hidden, the shown list is rebuilt from Result.
-                // When 30 or more remain, the whole Result is shown at once.
+                // When fewer than 30 items remain hidden, the whole Result is shown. When 30 or more
+                // remain, 20 more items are shown.
                 if (_generatorSetNotificationsListCount - _genSetNotificationsLazyListCount < 30)
                 {
-                    // The Take count is based on the full result count, so Take returns every item
-                    // here.
-                    GenSetNotificationsLazyList =
-                    new ObservableCollection<NotificationItemDetail>(GeneratorSetNotificationsList.Result.Take(_generatorSetNotificationsListCount + 20));
+                    GenSetNotificationsLazyList = GeneratorSetNotificationsList.Result;
                 }
                 else
                 {
-                    GenSetNotificationsLazyList = GeneratorSetNotificationsList.Result;
+                    GenSetNotificationsLazyList =
+                    new ObservableCollection<NotificationItemDetail>(GeneratorSetNotificationsList.Result.Take(_genSetNotificationsLazyListCount + 20));
                 }
             }
 
@@ -236,6 +234,11 @@ namespace LormeBex.Modules.GeneratorSetNotifications
                 IsEmptyNotificationVisible = true;
                 IsNotificationVisible = false;
             }
+            else
+            {
+                IsEmptyNotificationVisible = false;
+                IsNotificationVisible = true;
+            }
 
             UpdateTime = string.Format(AppData.ResourceManager.GetString("Updated_at", new CultureInfo(App.LanguagePreference)) + "{0:hh:mm:ss tt}", DateTime.Now);
             
@@ -250,10 +253,20 @@ namespace LormeBex.Modules.GeneratorSetNotifications
         {
             try
             {
-                GeneratorSetNotificationsList.Result.Clear();
-                // Unlike the constructor and refresh paths, no ChangeIndicatorStatus handler or
-                // lazy-list continuation is attached to this task.
-                GeneratorSetNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(GetGeneratorSetNotificationsData());
+                // The visible list keeps its rows until the new fetch completes, and is then
+                // replaced using the first-page rule.
+                var notificationsTask = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(GetGeneratorSetNotificationsData());
+                GeneratorSetNotificationsList = notificationsTask;
+                notificationsTask.Task.ContinueWith(s =>
+                {
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (notificationsTask.Result != null)
+                        {
+                            GenSetNotificationsLazyList = notificationsTask.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(notificationsTask.Result.Take(20)) : notificationsTask.Result;
+                        }
+                    });
+                });
             }
             catch (Exception ex)
             {
@@ -326,7 +339,7 @@ namespace LormeBex.Modules.GeneratorSetNotifications
 
                             // On refresh, the number of items already loaded is kept. For example,
                             // if 40 were shown and 60 came back, 40 stay visible.
-                            if (GenSetNotificationsLazyList != null)
+                            if (GenSetNotificationsLazyList != null && GenSetNotificationsLazyList.Count > 0 && GeneratorSetNotificationsList.Result != null)
                             {
                                 //on pull to refresh same count of lazy loading records are shown
                                 int _genSetNotificationsLazyListCount = GenSetNotificationsLazyList.Count;
@@ -345,6 +358,11 @@ namespace LormeBex.Modules.GeneratorSetNotifications
                         });
                     }
                 });
+            }
+            else
+            {
+                IsBusy = false;
+                RefreshCommand.ChangeCanExecute();
             }
         }
 
