@@ -316,6 +316,7 @@ namespace LormeBex.Views
             // would then throw.
             if (_handler != null || transferSwitchData.DeviceNetwork != null)
             {
+                transferSwitchData.DeviceNetwork.ReachabilityChanged -= _handler;
                 transferSwitchData.DeviceNetwork.ReachabilityChanged += _handler;
             }
             // When offline the page shows the notice and returns early, skipping the view model

@@ -280,6 +280,7 @@ namespace LormeBex.Views
             // DE 12607: Changes and reachind to sign-in page when hitting refresh icon
             if (this._handler != null || transferSwitchData.DeviceNetwork != null)
             {
+                transferSwitchData.DeviceNetwork.ReachabilityChanged -= _handler;
                 transferSwitchData.DeviceNetwork.ReachabilityChanged += _handler;
             }
 

@@ -234,6 +234,7 @@ namespace LormeBex.Views
 
             if (this._handler != null || transferSwitchData.DeviceNetwork != null)
             {
+                transferSwitchData.DeviceNetwork.ReachabilityChanged -= _handler;
                 transferSwitchData.DeviceNetwork.ReachabilityChanged += _handler;
             }
 

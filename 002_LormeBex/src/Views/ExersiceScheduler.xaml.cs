@@ -548,6 +548,7 @@ namespace LormeBex.Views
             base.OnAppearing();
             // The reachability handler is attached each time the page appears.
             if (_handler != null || exerciseSchedulerViewModel.DeviceNetwork != null)
+                exerciseSchedulerViewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 exerciseSchedulerViewModel.DeviceNetwork.ReachabilityChanged += _handler;
 
             // When offline, the connection error banner is shown. If the banner is already showing

@@ -150,10 +150,11 @@ namespace LormeBex.Views
         protected override void OnAppearing()
         {
             // The handler is added on every appearance and removed in OnDisappearing, so each
-            // visible period holds one subscription. ForceOnAppearing adds it again without a
-            // removal.
+            // visible period holds one subscription. It is removed first, so ForceOnAppearing
+            // does not add it again.
             if (this._handler != null || singleSiteData.DeviceNetwork != null)
             {
+                singleSiteData.DeviceNetwork.ReachabilityChanged -= this._handler;
                 singleSiteData.DeviceNetwork.ReachabilityChanged += this._handler;
             }
 

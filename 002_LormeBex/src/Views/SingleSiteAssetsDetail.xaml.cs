@@ -181,9 +181,10 @@ namespace LormeBex.Views
         protected override void OnAppearing()
         {
 			// Adding on every appearance relies on OnDisappearing to remove it again.
-			// ForceOnAppearing adds it once more without a removal.
+			// It is removed first, so ForceOnAppearing does not add it once more.
 			if (_handler != null || singleSiteData.DeviceNetwork != null)
             {
+				singleSiteData.DeviceNetwork.ReachabilityChanged -= _handler;
 				singleSiteData.DeviceNetwork.ReachabilityChanged += _handler;
             }
 

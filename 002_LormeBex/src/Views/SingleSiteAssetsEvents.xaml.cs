@@ -135,6 +135,7 @@ namespace LormeBex.Views
 		{
             if (_handler != null || singleSiteData.DeviceNetwork != null)
             {
+                singleSiteData.DeviceNetwork.ReachabilityChanged -= _handler;
                 singleSiteData.DeviceNetwork.ReachabilityChanged += _handler;
             }
 

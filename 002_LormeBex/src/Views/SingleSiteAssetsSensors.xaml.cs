@@ -119,6 +119,7 @@ namespace LormeBex.Views
             // Subscribed on each appearing and removed in OnDisappearing, so appear and disappear
             // must stay paired or the handler runs more than once.
             if(this._handler!=null || this.singleSiteData.DeviceNetwork != null)
+            singleSiteData.DeviceNetwork.ReachabilityChanged -= _handler;
             singleSiteData.DeviceNetwork.ReachabilityChanged += _handler;
 
             // With no connection the load is skipped and the menu overlay is left as it was.

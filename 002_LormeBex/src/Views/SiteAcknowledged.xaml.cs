@@ -86,6 +86,7 @@ namespace LormeBex.Views
             // Must stay paired with the removal in OnDisappearing so the handler is attached once
             // per visible period.
             if (this._handler!=null || viewModel.DeviceNetwork!=null)
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
 
             if (viewModel.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))

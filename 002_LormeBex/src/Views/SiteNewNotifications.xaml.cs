@@ -142,6 +142,7 @@ namespace LormeBex.Views
             // the next line then throws.
             if (_handler != null || viewModel.DeviceNetwork != null)
             {
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
             }
             if (viewModel.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))

@@ -140,6 +140,7 @@ namespace LormeBex.Views
             // the next line then throws.
             if (_handler != null || viewModel.DeviceNetwork != null)
             {
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
             }
             //if there is not connection found then display error message else refresh data.

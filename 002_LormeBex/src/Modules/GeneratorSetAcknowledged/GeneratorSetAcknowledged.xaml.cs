@@ -98,6 +98,7 @@ namespace LormeBex.Modules.GeneratorSetAcknowledged
             base.OnAppearing();
 
             if (_handler != null || viewModel.DeviceNetwork != null)
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
 
             if (viewModel.DeviceNetwork.InternetConnectionStatus().Equals(LormeBex.Helper.Enum.NetworkStatus.NotReachable))

@@ -80,8 +80,9 @@ namespace LormeBex.Modules.GeneratorSetAnnunciator
             if (_handler != null || viewModel.DeviceNetwork != null)
             {
                 // Subscribes on every appearance and OnDisappearing removes the same delegate, so
-                // each visible period holds one subscription; appearing twice without disappearing
-                // (as ForceOnAppearing can cause) adds it twice.
+                // each visible period holds one subscription; a second appearance without disappearing
+                // (as ForceOnAppearing can cause) removes it first, so it is not added twice.
+                viewModel.DeviceNetwork.ReachabilityChanged -= _handler;
                 viewModel.DeviceNetwork.ReachabilityChanged += _handler;
             }
 

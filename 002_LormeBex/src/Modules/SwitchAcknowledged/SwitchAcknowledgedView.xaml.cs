@@ -79,6 +79,7 @@ namespace LormeBex.Modules.SwitchAcknowledged
             base.OnAppearing();
             if (this._handler != null ||this.viewModel.DeviceNetwork!=null)
             {
+                this.viewModel.DeviceNetwork.ReachabilityChanged -= this._handler;
                 this.viewModel.DeviceNetwork.ReachabilityChanged += this._handler;
             }
                 // The reachability event only fires on a change, so the state at appearance is
