@@ -217,8 +217,8 @@ namespace LormeBex.ViewModel
                     IsErrorVisible = false;
                     // Each refresh builds new task wrappers. The header templates rebind to the
                     // new tasks, and the old ones finish unobserved.
-                    acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(false));
-                    newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+                    acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(false));
+                    newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(true));
                     newNotificationHeaderTemplate.TaskHeaderNotificationCount.PropertyChanged += newNotificationHeaderTemplate_PropertyChanged;
                 }
                 // IsBusy is cleared as soon as the count tasks start, not when they finish.
@@ -547,11 +547,11 @@ namespace LormeBex.ViewModel
 
             newNotificationHeaderTemplate.HeaderName = Helper.ResourceData.AssetsData.ResourceManager.GetString("New", new CultureInfo(App.LanguagePreference));
             newNotificationHeaderTemplate.HeaderTag = "New";
-            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(true));
 
             acknowledgedHeaderTemplate.HeaderName = Helper.ResourceData.AssetsData.ResourceManager.GetString("Acknowledged", new CultureInfo(App.LanguagePreference));
             acknowledgedHeaderTemplate.HeaderTag = "Acknowledged";
-            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(false));
+            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(false));
 
             HeaderTemplateData.Add(newNotificationHeaderTemplate);
             HeaderTemplateData.Add(acknowledgedHeaderTemplate);
@@ -595,14 +595,14 @@ namespace LormeBex.ViewModel
         {
             // Called through RefreshEventCounts. It needs the templates made by
             // SetActiveTransferSwitchEvents, so it only applies to pages that built them.
-            this.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(false));
-            this.newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+            this.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(false));
+            this.newNotificationHeaderTemplate.TaskHeaderNotificationCount = new Helper.Common.NotifyTaskCompletion<string>(GetNotificationCount(true));
         }
         /// <summary>
         /// Returns the count in brackets, such as "(3)", or null when offline or on failure. Also
         /// updates NewCount or AckCount and the count time stamp.
         /// </summary>
-        public async Task<string> GetNewNotificationCount(bool isNew)
+        public async Task<string> GetNotificationCount(bool isNew)
         {
             try
             {

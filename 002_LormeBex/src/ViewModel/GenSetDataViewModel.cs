@@ -673,14 +673,14 @@ namespace LormeBex.ViewModel
         //To update count on view appear
         private void GeneratorSetNotificationOnAppearMessageCount()
         {
-            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(false));
-            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(false));
+            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(true));
         }
 
         /// <summary>
-        /// Get new count of notification
+        /// Get the new or acknowledged notification count
         /// </summary>
-        public async Task<string> GetNewNotificationCount(bool isNew)
+        public async Task<string> GetNotificationCount(bool isNew)
         {
             try
             {
@@ -864,12 +864,12 @@ namespace LormeBex.ViewModel
             HeaderTemplateData = new ObservableCollection<HeaderTemplate>();
             newNotificationHeaderTemplate.HeaderName = AssetsData.ResourceManager.GetString("New", new System.Globalization.CultureInfo(App.LanguagePreference));
             newNotificationHeaderTemplate.HeaderTag = "New";
-            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+            newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(true));
 
             acknowledgedHeaderTemplate.HeaderName = AssetsData.ResourceManager.GetString("Acknowledged", new System.Globalization.CultureInfo(App.LanguagePreference));
             acknowledgedHeaderTemplate.HeaderTag = "Acknowledged";
 
-            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(false));
+            acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(false));
 
             HeaderTemplateData.Add(newNotificationHeaderTemplate);
             HeaderTemplateData.Add(acknowledgedHeaderTemplate);
@@ -2003,8 +2003,8 @@ namespace LormeBex.ViewModel
                 if (!ErrorHeader.Equals(Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ConnectionHeader")) || !IsErrorVisible)
                 {
                     IsErrorVisible = false;
-                    acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(false));
-                    newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNewNotificationCount(true));
+                    acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(false));
+                    newNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(GetNotificationCount(true));
                 }
                 IsBusy = false;
                 RefreshCommand.ChangeCanExecute();

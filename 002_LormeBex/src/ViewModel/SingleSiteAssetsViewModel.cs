@@ -739,11 +739,11 @@ namespace LormeBex.ViewModel
         }
 
         /// <summary>
-        /// Get new notificaiton count
+        /// Get the new or acknowledged notification count
         /// </summary>
         /// <param name="isNew">isNew property</param>
         /// <returns>notification count</returns>
-        public async Task<string> GetNewNotificationCount(bool isNew)
+        public async Task<string> GetNotificationCount(bool isNew)
         {
             try
             {
@@ -1693,8 +1693,8 @@ namespace LormeBex.ViewModel
                     // acknowledgedHeaderTemplate and NewNotificationHeaderTemplate are created
                     // only on the events page. On any other page this line throws, and the
                     // exception is logged.
-                    this.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(this.GetNewNotificationCount(false));
-                    this.NewNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(this.GetNewNotificationCount(true));
+                    this.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(this.GetNotificationCount(false));
+                    this.NewNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(this.GetNotificationCount(true));
                 }
 
                 this.IsNotificaitonBusy = false;

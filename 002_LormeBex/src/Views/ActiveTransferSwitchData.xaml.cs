@@ -336,8 +336,8 @@ namespace LormeBex.Views
                 }
             }
 			MessagingCenter.Send<Page>(this, "BindingContextChanged.ActiveTransferSwitchViewModel");
-			// Reloads the new-notification count each time the page appears.
-			transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNewNotificationCount(false));
+			// Reloads the acknowledged count each time the page appears.
+			transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNotificationCount(false));
         }
 
         /// <summary>

@@ -307,7 +307,7 @@ namespace LormeBex.Views
             MessagingCenter.Send<Page>(this, "BindingContextChanged.ActiveTransferSwitchViewModel");
             // The count load is wrapped in NotifyTaskCompletion so bindings update when the task
             // ends, and the page does not wait for it.
-            transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNewNotificationCount(false));
+            transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNotificationCount(false));
         }
 
         /// <summary>

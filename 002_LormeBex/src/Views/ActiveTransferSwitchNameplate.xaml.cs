@@ -261,7 +261,7 @@ namespace LormeBex.Views
 
             // The view does not wait for the count load; NotifyTaskCompletion lets the bound
             // header update when it finishes.
-            transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNewNotificationCount(false));
+            transferSwitchData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(transferSwitchData.GetNotificationCount(false));
         }
 
         /// <summary>

@@ -183,8 +183,8 @@ namespace LormeBex.Views
 		{
 			// The same count method fetches both figures: true gives the new count, false the
 			// acknowledged count.
-			singleSiteData.NewNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(singleSiteData.GetNewNotificationCount(true));
-			singleSiteData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(singleSiteData.GetNewNotificationCount(false));
+			singleSiteData.NewNotificationHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(singleSiteData.GetNotificationCount(true));
+			singleSiteData.acknowledgedHeaderTemplate.TaskHeaderNotificationCount = new NotifyTaskCompletion<string>(singleSiteData.GetNotificationCount(false));
 			base.OnAppearing();
 		}
 
