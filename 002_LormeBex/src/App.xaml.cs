@@ -73,7 +73,6 @@ namespace LormeBex
 
         public static bool IsSingleSiteAccount = false;
         public static bool IsIncludeManaged = false;
-        //Ticket-ID 24376 and 24424 to see the detailed information
         public static bool IsAutoTestMode = false;
 
         public static bool IsFirstLogin = false;
@@ -118,7 +117,6 @@ namespace LormeBex
 
             authenticator.InitPlatform();
 
-            //Bug-Fixes:15147
             string clientAuthority = APPEnvironmentSettings.AuthoritySignInB2C;
 
             //using B2C authority as a default in this case to enable email notification, if LoginType is COLA
@@ -128,7 +126,6 @@ namespace LormeBex
                 clientAuthority = APPEnvironmentSettings.AuthoritySignInCOLA;
             }
 
-            //Bug-Fixes:22289
             App.AuthenticationClient = new PublicClientApplication(App.APPEnvironmentSettings.ClientId, clientAuthority); //A Global instance of the Native applications will be used for the Uwp & Ios Native App Connecting to Azure B2C
             App.AuthenticationClient.RedirectUri = "msal<CLIENT_ID>://auth";          //Set your Redirect URI
         }
@@ -250,13 +247,12 @@ namespace LormeBex
                 // ClearAuthClient removes accounts through AuthenticationClient.
                 PrepareAuthClient(authType);
 
-                /*Bug-Fixes:22289,21803, Clean all the App Cache after First Install */
+                /* Clean all the App Cache after First Install */
                 if (DependencyService.Get<LormeBex.Helper.DependencyInterface.IAuthenticator>().CheckFirstTimeCOLALogin() == null && DependencyService.Get<LormeBex.Helper.DependencyInterface.IAuthenticator>().CheckFirstTimeInstall() == null || (DependencyService.Get<LormeBex.Helper.DependencyInterface.IAuthenticator>().CheckVersion() != LormeBex.Helper.Common.Constants.AppVersion))
                 {
                     ClearAuthClient();
                 }
 
-                //Bug-Fixes:15147 
                 string signInPolicy = APPEnvironmentSettings.SignInPolicyB2C;
 
                 //using B2C authority as a default in this case to enable email notification, if LoginType is COLA
@@ -344,7 +340,7 @@ namespace LormeBex
                         
                     }
 
-                    /*Bug-Fixes:21803. On the first COLA login sign off, when forced show the login page
+                    /* On the first COLA login sign off, when forced show the login page
                     *2 important items are Login Force & SignOff */
                     if (Device.OS == TargetPlatform.iOS && !IsForceLoggeedIN && authType == AuthType.COLA)
                     {
@@ -699,7 +695,7 @@ namespace LormeBex
                 /// Setting up Language Settings
                 /// </summary>
                 new UserPreferenceDataBase();
-                /*Bug-Fixes:18231, Even Set the language after NAV Down Migration, still app was showing previous language at first launch. Placed the UserPreferencesModel Instance before the login page loaded */
+                /* Even Set the language after NAV Down Migration, still app was showing previous language at first launch. Placed the UserPreferencesModel Instance before the login page loaded */
                 UserPreferencesModel userPreferences = UserPreferencesDatabase.Get().FirstOrDefault();
                 if (userPreferences.LanguagePreference != null)
                 {
@@ -719,7 +715,7 @@ namespace LormeBex
                 firstpage = new LoginPage();
 
                 SetupFirstPage(firstpage);
-                /*Bug-Id:13491 **IOS** As we discussed, we have implmented the sign off in app level. Code is available in App.xaml.cs */
+                /* **IOS** As we discussed, we have implmented the sign off in app level. Code is available in App.xaml.cs */
                 Messenger.Default.Register<SignOutMessage>(this, RaiseEventAggregator);
                 Messenger.Default.Register<LanguageSettingsMessage>(this, RaiseEventAggregator);
                 Messenger.Default.Register<PrefferedAccountMessage>(this, RaiseEventAggregator);
@@ -784,7 +780,7 @@ namespace LormeBex
 
                 DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_SIGNOFF_USER, EventActions.SUCCESS);
 
-                /*Bug-Fixes:21694, On Colat User Login fail Dispaly To the user */
+                /* On Colat User Login fail Dispaly To the user */
 
                 if(IsColaUserLoginFailed == true)
                 {
@@ -810,7 +806,7 @@ namespace LormeBex
 
         private void cancelAction()
         {
-            IsLoggedOff = false;     /*commonbug fix*/
+            IsLoggedOff = false;
         }
 
         /// <summary>
@@ -826,7 +822,7 @@ namespace LormeBex
             UserPreferencesModel userPreferences = UserPreferencesDatabase.Get().FirstOrDefault();
             userPreferences.LanguagePreference = App.LanguagePreference;
 
-            /*Bug-Fixes:21694, Setting up because, we have same UI for both Cola & Torlalor, Torlalor User can switch the language through cola User*/
+            /* Setting up because, we have same UI for both Cola & Torlalor, Torlalor User can switch the language through cola User*/
 
             if (AuthTypeGlobal == AuthType.COLA)
             {
@@ -1119,7 +1115,6 @@ namespace LormeBex
                 CommonMethod = null;
                 LanguagePopUpMethod = null;
 
-                /*Bug-Fixes:22055*/
 
                 if (Device.OS == TargetPlatform.Android)
                 {
@@ -1258,7 +1253,7 @@ namespace LormeBex
 
                 DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_SIGNOFF_USER, EventActions.SUCCESS);
 
-                /*Bug-Fixes:21694, On Colat User Login fail Dispaly To the user */
+                /* On Colat User Login fail Dispaly To the user */
                 if (IsColaUserLoginFailed == true)
                 {
                     string colaLoginFailMessage = LormeBex.Helper.Common.GetResourceData.GetResourceValueFromAppData("ColaUserLoginFailMessage");
@@ -1497,7 +1492,7 @@ namespace LormeBex
 
                     var _environment = Client.NewEnvironment(TargetEnv);
 
-                    /*Bug-Fixes: 21603, AuthenticaionToken is invalid. Updating User Cridentials once again after Azure Login */
+                    /* AuthenticaionToken is invalid. Updating User Cridentials once again after Azure Login */
                     if (App.IsAutoTestMode == true)
                     {
                         // In auto test mode Login returns the experimental ADAL result type, so
