@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Torlalor.PowerCommand.MobileClient.Models;
-using Newtonsoft.Json;
 
 namespace Torlalor.PowerCommand.MobileClient.Clients
 {
@@ -50,15 +49,11 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
         /// </summary>
         public virtual async Task<AssetExerciseScheduleResult> PutExerciseScheduleAsync(Guid id, AssetExerciseScheduleModel schedule)
         {
-            var json = JsonConvert.SerializeObject(schedule);
-
             if (schedule != null)
             {
                 schedule.StartDate = schedule.StartDate.ToUniversalTime();
                 schedule.EndDate = schedule.EndDate?.ToUniversalTime();
             }
-
-            var json2 = JsonConvert.SerializeObject(schedule);
 
             var response = await HttpClient.PutAsJsonAsync($"api/dashboard/v1/mobile/Assets/PutExerciseSchedule?id={EncodeParam(id)}", schedule);
             await this.EnsureSuccessAsync(response);
@@ -91,7 +86,6 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
 
             try
             {
-                var json = JsonConvert.SerializeObject(command);
                 response = await HttpClient.PostAsJsonAsync($"api/dashboard/v1/mobile/Assets/SendCommand?id={EncodeParam(id)}", command);
                 await this.EnsureSuccessAsync(response);
             }

@@ -1243,12 +1243,12 @@ namespace LormeBex.ViewModel
                 var response = await this.GetArrowSensorRecordsAsync();
                 foreach (var arrowSite in response.LastTelemetry.Properties)
                 {
-                    string sensorProperty = ((string)arrowSite.Name).ToString();
+                    string sensorProperty = arrowSite.Name;
 
                     string formattedPropertyName;
                     // The lookup key is lower-cased, so every key in the dictionary must be
                     // lower-case. A name with no entry shows its raw name instead.
-                    this.GenSetDataPropertyDictionary.TryGetValue(((string)arrowSite.Name.ToLower()).ToString(), out formattedPropertyName);
+                    this.GenSetDataPropertyDictionary.TryGetValue(arrowSite.Name.ToLower(), out formattedPropertyName);
 
                     sensorProperty = string.IsNullOrEmpty(formattedPropertyName) ? arrowSite.Name : formattedPropertyName;
                     // Splits camel case at each lower-to-upper boundary. For example,
@@ -1290,7 +1290,7 @@ namespace LormeBex.ViewModel
                             // Coded properties replace the rounded number with a localized label.
                             // The lookup uses the raw string value, so "4.0" would not match key
                             // "4" and would show UnKnown.
-                            if (((string)arrowSite.Name).ToString().ToLower().Equals("faulttype"))
+                            if (arrowSite.Name.ToLower().Equals("faulttype"))
                             {
                                 string faultTypeText;
                                 this.faultTypeDictionary.TryGetValue((string)arrowSite.Value, out faultTypeText);
@@ -1389,7 +1389,7 @@ namespace LormeBex.ViewModel
 
                 foreach (var assetProperty in transferResponse)
                 {
-                    string sensorProperty = ((string)assetProperty.Name).ToString();
+                    string sensorProperty = assetProperty.Name;
 
                     // Only arrow sites get renamed keys and split camel case here. faulttype is
                     // skipped entirely for them. Other sites show the raw property name.

@@ -456,7 +456,7 @@ namespace LormeBex.Modules.GeneratorSetEngine
 					value = value.Replace(" °" + ResourceData.GenSetData.degF, null);
 					if (value == string.Empty || value == ResourceData.GenSetData.EmptyString)
 					{
-						value = Convert.ToString(ResourceData.GenSetData.EmptyString);
+						value = ResourceData.GenSetData.EmptyString;
 					}
 					else
 					{
@@ -469,14 +469,14 @@ namespace LormeBex.Modules.GeneratorSetEngine
 				AssetDataEngineItemDetail CoolantTempResult = Convertedrecords.FirstOrDefault(x => x.AssetsName.Equals(GetResourceData.GetResourceValueFromGenSetData("CoolantTemperature"), StringComparison.OrdinalIgnoreCase));
 				if (CoolantTempResult != null)
 				{
-					string value = Convert.ToString(CoolantTempResult.AssetsValue.ToString());
+					string value = CoolantTempResult.AssetsValue.ToString();
 					// Uses the same suffix format as the coolant row built in
 					// LoadGeneratorSetEngineData. If that format changes, the Replace no longer
 					// matches and the conversion fails.
 					value = value.Replace(" °" + ResourceData.GenSetData.degF, null);
 					if (value == string.Empty || value == ResourceData.GenSetData.EmptyString)
 					{
-						value = Convert.ToString(ResourceData.GenSetData.EmptyString);
+						value = ResourceData.GenSetData.EmptyString;
 					}
 					else
 					{
@@ -490,11 +490,11 @@ namespace LormeBex.Modules.GeneratorSetEngine
 				AssetDataEngineItemDetail FuelRateResult = Convertedrecords.FirstOrDefault(x => x.AssetsName.Equals(GetResourceData.GetResourceValueFromGenSetData("FuelRate"), StringComparison.OrdinalIgnoreCase));
 				if (FuelRateResult != null)
 				{
-					string value = Convert.ToString(FuelRateResult.AssetsValue.ToString());
+					string value = FuelRateResult.AssetsValue.ToString();
 					value = value.Replace(ResourceData.GenSetData.Galhr, null);
 					if (value == string.Empty || value == ResourceData.GenSetData.EmptyString)
 					{
-						value = Convert.ToString(ResourceData.GenSetData.EmptyString);
+						value = ResourceData.GenSetData.EmptyString;
 					}
 
 					else
@@ -508,11 +508,11 @@ namespace LormeBex.Modules.GeneratorSetEngine
 				AssetDataEngineItemDetail OilPressureResult = Convertedrecords.FirstOrDefault(x => x.AssetsName.Equals(GetResourceData.GetResourceValueFromGenSetData("OilPressure"), StringComparison.OrdinalIgnoreCase));
 				if (OilPressureResult != null)
 				{
-					string value = Convert.ToString(OilPressureResult.AssetsValue.ToString());
+					string value = OilPressureResult.AssetsValue.ToString();
 					value = value.Replace(ResourceData.GenSetData.psi, null);
 					if (value == string.Empty || value == ResourceData.GenSetData.EmptyString)
 					{
-						value = Convert.ToString(ResourceData.GenSetData.EmptyString);
+						value = ResourceData.GenSetData.EmptyString;
 					}
 
 					else
