@@ -1,6 +1,6 @@
-// Stands in for the PowerCommand cloud web API that 001 calls: every endpoint under api/dashboard/v1/mobile/ and the
+// Stands in for the PowerCommand cloud web API that the client library calls: every endpoint under api/dashboard/v1/mobile/ and the
 // SignalR hub under /signalr. Run it as a program (http://localhost:59229 unless --urls says otherwise), or in process
-// with CloudServer.Start. Answers are Newtonsoft JSON with default settings, as 001 reads them.
+// with CloudServer.Start. Answers are Newtonsoft JSON with default settings, as the client library reads them.
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Torlalor.PowerCommand.MobileClient.Models;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace LormeBex.Tests
 {
-    /// <summary>001 against the cloud stand-in, run in process on a free loopback port.</summary>
+    /// <summary>The client library against the cloud stand-in, run in process on a free loopback port.</summary>
     public class CloudTests
     {
         static readonly Guid MainGenerator = Guid.Parse("a0000000-0000-0000-0000-000000000001");

@@ -1,4 +1,4 @@
-// Example of the 001 client library against the PowerCommand cloud stand-in (stubs/PowerCommandApi): its public calls,
+// Example of the Torlalor.PowerCommand.MobileClient library against the PowerCommand cloud stand-in (stubs/PowerCommandApi): its public calls,
 // the ones the app never makes among them. Give the stand-in's root URL as the argument, or none to start one in process.
 using PowerCommandApi;
 using SignInStandIn;
