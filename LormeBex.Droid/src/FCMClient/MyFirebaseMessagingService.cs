@@ -20,7 +20,7 @@ namespace FCMClient
         {
             try
             {
-                // BHFIVE-2942 - Stop a second notification on pulling down the shade.
+                // Stop a second notification on pulling down the shade.
                 SendNotification(message);
             }
             catch (Exception ex)
@@ -36,7 +36,7 @@ namespace FCMClient
             var data = message.Data;
 
             var intent = new Intent(this, typeof(MainActivity));
-            // BHFIVE-2942 - App is already open, present the notification fragment.
+            // App is already open, present the notification fragment.
             intent.PutExtra("fragment", "NotificationFragment");
 
             // ClearTop with SingleTop hands the intent to a running MainActivity instead of

@@ -79,13 +79,13 @@ namespace LormeBex.Droid
             {
                 base.OnCreate(bundle);
 
-                // BHFIVE-3854: Setting custom expressway font for Android.
+                // Setting custom expressway font for Android.
                 string fontName = FontHandler.GetCustomFontName(FontWeight.Regular, FontPlatform.Android);
                 // Set before Forms starts and LoadApplication inflates views, so they pick up this
                 // default font.
                 CalligraphyConfig.InitDefault(new CalligraphyConfig.Builder().SetDefaultFontPath(fontName).Build());
 
-                // BHFIVE-3189: Android activity is mapped for Navigation while handling notification click
+                // Android activity is mapped for Navigation while handling notification click
                 CurrentActivity = this;
 
                 App.SetEnvironment(App.TargetEnv);
@@ -268,7 +268,7 @@ namespace LormeBex.Droid
             base.OnElementChanged(e);
             var actionBar = ((Activity)Context).ActionBar;
             actionBar.DisplayOptions = actionBar.DisplayOptions | ActionBarDisplayOptions.ShowCustom;
-            //BHFIVE-3653 : Change app name on navigation bar
+            // Change app name on navigation bar
             TextView textview = new TextView(actionBar.ThemedContext);
             // The line break splits the title in two; SetMaxLines(2) below keeps both lines.
             textview.Text = "PowerCommand \nCloud";
