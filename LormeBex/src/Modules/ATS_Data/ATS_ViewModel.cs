@@ -286,69 +286,69 @@ namespace LormeBex.Modules.ATS_Data
             {
                 case SwitchDataType.AnnunciatorData:
                     Header = GetResourceData.GetResourceValueFromAppData("ActiveTransferSwitch_Annunciator");
-                    var temp1 = new NotifyTaskCompletion<ObservableCollection<AssetDataAnnunciatorItemDetail>>(LoadAnnunciatorData(signalRData));
+                    var annunciatorLoad = new NotifyTaskCompletion<ObservableCollection<AssetDataAnnunciatorItemDetail>>(LoadAnnunciatorData(signalRData));
                     // The first load is assigned at once so the view can bind to the pending task
                     // and show its loading state. Later loads replace the bound object only after
                     // their task ends, so the previous readings stay on screen until new ones
                     // arrive.
                     if (TransferSwitchAnnunciator == null)
-                        TransferSwitchAnnunciator = temp1;
+                        TransferSwitchAnnunciator = annunciatorLoad;
                     else
-                        temp1.Task.ContinueWith(t =>
+                        annunciatorLoad.Task.ContinueWith(t =>
                         {
                             // The continuation runs on a thread-pool thread. IsCompleted is also
                             // true for faulted and canceled tasks, so any finished load replaces
                             // the bound object.
                             if (t.IsCompleted)
-                                TransferSwitchAnnunciator = temp1;
+                                TransferSwitchAnnunciator = annunciatorLoad;
                         });
                     break;
                 case SwitchDataType.Source1:
                     Header = GetResourceData.GetResourceValueFromAppData("ActiveTransferSwitch_Source1");
-                    var temp2 = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
+                    var source1Load = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
                     if (SwitchLoadSourceData == null)
-                        SwitchLoadSourceData = temp2;
+                        SwitchLoadSourceData = source1Load;
                     else
-                        temp2.Task.ContinueWith(t =>
+                        source1Load.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = temp2;
+                                SwitchLoadSourceData = source1Load;
                         });
                     break;
                 case SwitchDataType.Source2:
                     Header = GetResourceData.GetResourceValueFromAppData("ActiveTransferSwitch_Source2");
-                    var temp3 = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
+                    var source2Load = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
                     if (SwitchLoadSourceData == null)
-                        SwitchLoadSourceData = temp3;
+                        SwitchLoadSourceData = source2Load;
                     else
-                        temp3.Task.ContinueWith(t =>
+                        source2Load.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = temp3;
+                                SwitchLoadSourceData = source2Load;
                         });
                     break;
                 case SwitchDataType.LoadData:
                     Header = GetResourceData.GetResourceValueFromAppData("SwitchLoadData_LoadData");
-                    var temp4 = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
+                    var loadDataLoad = new NotifyTaskCompletion<ObservableCollection<DataAlternatorItemDetail>>(SwitchLoadSourceDataFunc(aTSDataType, signalRData));
                     if (SwitchLoadSourceData == null)
-                        SwitchLoadSourceData = temp4;
+                        SwitchLoadSourceData = loadDataLoad;
                     else
-                        temp4.Task.ContinueWith(t =>
+                        loadDataLoad.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = temp4;
+                                SwitchLoadSourceData = loadDataLoad;
                         });
                     break;
                 case SwitchDataType.SourceStatus:
                     Header = GetResourceData.GetResourceValueFromAppData("ActiveTransferSwitch_SourceStatus");
-                    var temp5 = new NotifyTaskCompletion<ObservableCollection<AssetDataEngineItemDetail>>(LoadSourceStatusData(signalRData));
+                    var sourceStatusLoad = new NotifyTaskCompletion<ObservableCollection<AssetDataEngineItemDetail>>(LoadSourceStatusData(signalRData));
                     if (TransferSwitchSourceStatusItemDetailList == null)
-                        TransferSwitchSourceStatusItemDetailList = temp5;
+                        TransferSwitchSourceStatusItemDetailList = sourceStatusLoad;
                     else
-                        temp5.Task.ContinueWith(t =>
+                        sourceStatusLoad.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                TransferSwitchSourceStatusItemDetailList = temp5;
+                                TransferSwitchSourceStatusItemDetailList = sourceStatusLoad;
                         });
                     break;
                 default:
