@@ -127,7 +127,6 @@ namespace LormeBex.ViewModel
             unitModel.Value = CoolantTemperature.Value;
             App.UserPreferenceDatabase.Update(unitModel);
 
-            var xs = App.UserPreferenceDatabase.Get().Where(x => x.Name.Equals(OilTemperature, StringComparison.OrdinalIgnoreCase)).First();
 
         }
 
