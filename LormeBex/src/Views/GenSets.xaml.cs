@@ -448,10 +448,8 @@ namespace LormeBex.Views
                 // The prompt is the localized text with the asset name appended, followed by a
                 // question mark.
                 string faultResetMessageText = AppData.ResourceManager.GetString("Send_Fault_Reset_Command", cultureInfo) + AssetName + "?";
-                CultureInfo cultureInfo1 = new CultureInfo(App.LanguagePreference);
-                string successTxt = AppData.ResourceManager.GetString("Send", cultureInfo1);
-                CultureInfo cultureInfo2 = new CultureInfo(App.LanguagePreference);
-                string cancelTxt = AppData.ResourceManager.GetString("Cancel", cultureInfo2);
+                string successTxt = AppData.ResourceManager.GetString("Send", cultureInfo);
+                string cancelTxt = AppData.ResourceManager.GetString("Cancel", cultureInfo);
 
                 if (Device.OS == TargetPlatform.iOS)
                 {
