@@ -173,25 +173,7 @@ namespace LormeBex.ViewModel
 
                         // The collection property is bound to the view, so it is replaced on the
                         // UI thread.
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            if (SiteNotificationLazyList != null && SiteNotificationLazyList.Count > 0 && SiteNotificationsList.Result != null)
-                            {
-                                // Keeps as many rows as were shown before the refresh, so the list
-                                // does not shrink back to the first page; the full result is used
-                                // when it holds no more than that.
-                                var lazyCount = SiteNotificationLazyList.Count;
-                                SiteNotificationLazyList = SiteNotificationsList.Result.Count > lazyCount ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(lazyCount)) : SiteNotificationsList.Result;
-
-                            }
-                            else if (SiteNotificationsList.Result != null)
-                            {
-                                // First load: more than 30 rows shows only the first 20, and 30 or
-                                // fewer shows all of them, so 25 rows shows 25 and 31 shows 20.
-                                SiteNotificationLazyList = SiteNotificationsList.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(20)) : SiteNotificationsList.Result;
-                            }
-
-                        });
+                        Device.BeginInvokeOnMainThread(ShowReloadedRows);
 
 
                     }
@@ -203,6 +185,28 @@ namespace LormeBex.ViewModel
                 RefreshCommand.ChangeCanExecute();
             }
 
+        }
+
+        /// <summary>
+        /// Puts a reload's rows on screen, on the UI thread.
+        /// </summary>
+        private void ShowReloadedRows()
+        {
+            if (SiteNotificationLazyList != null && SiteNotificationLazyList.Count > 0 && SiteNotificationsList.Result != null)
+            {
+                // Keeps as many rows as were shown before the refresh, so the list
+                // does not shrink back to the first page; the full result is used
+                // when it holds no more than that.
+                var lazyCount = SiteNotificationLazyList.Count;
+                SiteNotificationLazyList = SiteNotificationsList.Result.Count > lazyCount ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(lazyCount)) : SiteNotificationsList.Result;
+
+            }
+            else if (SiteNotificationsList.Result != null)
+            {
+                // First load: more than 30 rows shows only the first 20, and 30 or
+                // fewer shows all of them, so 25 rows shows 25 and 31 shows 20.
+                SiteNotificationLazyList = SiteNotificationsList.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(20)) : SiteNotificationsList.Result;
+            }
         }
 
         private void SiteNotificationsList_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -296,19 +300,7 @@ namespace LormeBex.ViewModel
             SiteNotificationsList.Result?.Clear();
             SiteNotificationsList = new NotifyTaskCompletion<ObservableCollection<NotificationItemDetail>>(SiteNotificationsData());
             SiteNotificationsList.PropertyChanged += SiteNotificationsList_PropertyChanged;
-            SiteNotificationsList.Task.ContinueWith(a =>
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    if (SiteNotificationsList.Result != null)
-                    {
-                        var lazyCount = SiteNotificationLazyList != null ? SiteNotificationLazyList.Count : 0;
-                        SiteNotificationLazyList = lazyCount > 0
-                            ? (SiteNotificationsList.Result.Count > lazyCount ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(lazyCount)) : SiteNotificationsList.Result)
-                            : (SiteNotificationsList.Result.Count > 30 ? new ObservableCollection<NotificationItemDetail>(SiteNotificationsList.Result.Take(20)) : SiteNotificationsList.Result);
-                    }
-                });
-            });
+            SiteNotificationsList.Task.ContinueWith(a => Device.BeginInvokeOnMainThread(ShowReloadedRows));
         }
 
 
