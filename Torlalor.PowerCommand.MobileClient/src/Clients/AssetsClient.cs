@@ -77,23 +77,13 @@ namespace Torlalor.PowerCommand.MobileClient.Clients
         }
 
         /// <summary>
-        /// Any request or status failure is rethrown here, so the body read below runs only on the
+        /// A request or status failure reaches the caller, so the body is read only from the
         /// server's successful response.
         /// </summary>
         public virtual async Task<Guid> SendCommandAsync(Guid id, CommandModel command)
         {
-            var response = new HttpResponseMessage();
-
-            try
-            {
-                response = await HttpClient.PostAsJsonAsync($"api/dashboard/v1/mobile/Assets/SendCommand?id={EncodeParam(id)}", command);
-                await this.EnsureSuccessAsync(response);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-
+            var response = await HttpClient.PostAsJsonAsync($"api/dashboard/v1/mobile/Assets/SendCommand?id={EncodeParam(id)}", command);
+            await this.EnsureSuccessAsync(response);
             return await response.Content.ReadAsAsync<Guid>();
         }
 
