@@ -126,28 +126,9 @@ namespace LormeBex.Views
                 if (!unitmeasure.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
                 {
                     App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_SETTINGS__CHANGE_UOM, EventActions.Metric);
-                    var previousUseMetric = InfoModel.UseMetric;
-                    InfoModel.UseMetric = true;
-                    // The callback runs and the check mark changes only after the save succeeds. If
-                    // PutProfileAsync throws, the previous value is restored and the error is logged.
-                    try
-                    {
-                        // The token refresh is awaited before the save, so the put is sent with a
-                        // current token.
-                        await App.UpdateAuthTokenIfExpired();
-                        await App.User.Profile.PutProfileAsync(InfoModel);
-                    }
-                    catch (Exception)
-                    {
-                        InfoModel.UseMetric = previousUseMetric;
-                        App.ExceptionHandlerDatabase.Save(new ExceptionModel
-                        {
-                            ExceptionOrigin = "UnitOfMeasure:OnMetricClicked",
-                            ExceptionMessage = "Exception occured while saving Units",
-                            TimeStamp = DateTime.Now
-                        });
+                    // The callback runs and the check mark changes only after the save succeeds.
+                    if (!await SaveUseMetricAsync(true, "UnitOfMeasure:OnMetricClicked"))
                         return;
-                    }
                     metricimage.IsVisible = true;
                     imperialimage.IsVisible = false;
                     this.action.Invoke(true);
@@ -162,30 +143,43 @@ namespace LormeBex.Views
                 if (!unitmeasure.DeviceNetwork.InternetConnectionStatus().Equals(NetworkStatus.NotReachable))
                 {
                     App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_SETTINGS__CHANGE_UOM, EventActions.Imperial);
-                    var previousUseMetric = InfoModel.UseMetric;
-                    InfoModel.UseMetric = false;
                     var viewmodel = new UnitsOfMeasureViewModel();
                     // As for metric, the check mark and callback follow a successful save only.
-                    try
-                    {
-                        await App.UpdateAuthTokenIfExpired();
-                        await App.User.Profile.PutProfileAsync(InfoModel);
-                    }
-                    catch (Exception)
-                    {
-                        InfoModel.UseMetric = previousUseMetric;
-                        App.ExceptionHandlerDatabase.Save(new ExceptionModel
-                        {
-                            ExceptionOrigin = "UnitOfMeasure:OnImperialClicked",
-                            ExceptionMessage = "Exception occured while saving Units",
-                            TimeStamp = DateTime.Now
-                        });
+                    if (!await SaveUseMetricAsync(false, "UnitOfMeasure:OnImperialClicked"))
                         return;
-                    }
                     imperialimage.IsVisible = true;
                     metricimage.IsVisible = false;
                     this.action.Invoke(false);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Saves the unit choice to the profile. If PutProfileAsync throws, the previous value is
+        /// restored, the error is logged under origin and false is returned.
+        /// </summary>
+        private async Task<bool> SaveUseMetricAsync(bool useMetric, string origin)
+        {
+            var previousUseMetric = InfoModel.UseMetric;
+            InfoModel.UseMetric = useMetric;
+            try
+            {
+                // The token refresh is awaited before the save, so the put is sent with a
+                // current token.
+                await App.UpdateAuthTokenIfExpired();
+                await App.User.Profile.PutProfileAsync(InfoModel);
+                return true;
+            }
+            catch (Exception)
+            {
+                InfoModel.UseMetric = previousUseMetric;
+                App.ExceptionHandlerDatabase.Save(new ExceptionModel
+                {
+                    ExceptionOrigin = origin,
+                    ExceptionMessage = "Exception occured while saving Units",
+                    TimeStamp = DateTime.Now
+                });
+                return false;
             }
         }
 
