@@ -465,7 +465,7 @@ namespace LormeBex.Views
                     {
                         service = DependencyService.Get<IDialogService>();
                     service.Alert(GetResourceData.GetResourceValueFromAppData("Notification_Message4") + GetResourceData.GetResourceValueFromAppData("Notification_Message5") + AssetName, 800);
-                        await ExecuteFaultReset(!answer );
+                        await ExecuteFaultReset(false);
                     }
                 }
             }
