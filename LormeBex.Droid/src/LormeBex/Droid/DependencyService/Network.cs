@@ -73,8 +73,8 @@ namespace LormeBex.Droid.DependencyService
         }
 
         /// <summary>
-        /// The returned task is started when created, so awaiting it completes without a further
-        /// start. The host and timeout are not used; the result reflects the active network's
+        /// The returned task is already complete, so awaiting it does not wait. The host and
+        /// timeout are not used; the result reflects the active network's
         /// connected state when the task is built.
         /// </summary>
         public Task<bool> IsReachable(string host, TimeSpan timeout)
@@ -86,23 +86,17 @@ namespace LormeBex.Droid.DependencyService
             {
                 // Captured now, so the task reports the state at call time, not at run time.
                 var isOnline = ni.IsConnected;
-                return Task.Run(() =>
-                {
-                    return isOnline;
-                });
+                return Task.FromResult(isOnline);
             }
             else
             {
-                return Task.Run(() =>
-                {
-                    return false;
-                });
+                return Task.FromResult(false);
             }
         }
 
         /// <summary>
         /// True only for a connected Wi-Fi network; the host and timeout are not used and the
-        /// returned task is already started.
+        /// returned task is already complete.
         /// </summary>
         public Task<bool> IsReachableByWifi(string host, TimeSpan timeout)
         {
@@ -112,17 +106,11 @@ namespace LormeBex.Droid.DependencyService
             if (ni != null && ni.IsConnected)
             {
                 bool isWifi = ni.Type == ConnectivityType.Wifi;
-                return Task.Run(() =>
-                {
-                    return isWifi;
-                });
+                return Task.FromResult(isWifi);
             }
             else
             {
-                return Task.Run(() =>
-                {
-                    return false;
-                });
+                return Task.FromResult(false);
             }
         }
         #endregion
