@@ -213,8 +213,7 @@ namespace LormeBex.Views
             {
                 // The pickers start hidden and outside the layout; they are added here so that
                 // Focus can open the native selection dialog. A picker already in the layout is not added again.
-                if (!MainLayout.Children.Contains(DaysPicker))
-                    MainLayout.Children.Add(DaysPicker);
+                AddToLayoutOnce(DaysPicker);
 
                 // On Android, enabling and focusing are queued on the main thread so they run
                 // after the picker has been added to the layout.
@@ -226,8 +225,7 @@ namespace LormeBex.Views
             }
             else
             {
-                if (!MainLayout.Children.Contains(DaysPicker))
-                    MainLayout.Children.Add(DaysPicker);
+                AddToLayoutOnce(DaysPicker);
 
                 // On iOS, a picker that is already focused is not focused again, so the dialog is
                 // not reopened.
@@ -238,6 +236,15 @@ namespace LormeBex.Views
             }
         }
 
+        /// <summary>
+        /// Adds a picker to the layout unless it is already one of its children.
+        /// </summary>
+        void AddToLayoutOnce(View picker)
+        {
+            if (!MainLayout.Children.Contains(picker))
+                MainLayout.Children.Add(picker);
+        }
+
         void OnTimeClicked()
         {
             if (!exerciseSchedulerViewModel.IsArrowExcerciseScheduleEnabled) return;
@@ -246,8 +253,7 @@ namespace LormeBex.Views
             if (Device.OS == TargetPlatform.Android)
             {
 
-                if (!MainLayout.Children.Contains(TimeOptionPicker))
-                    MainLayout.Children.Add(TimeOptionPicker);
+                AddToLayoutOnce(TimeOptionPicker);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     TimeOptionPicker.IsEnabled = true;
@@ -262,8 +268,7 @@ namespace LormeBex.Views
             if (!exerciseSchedulerViewModel.IsArrowExcerciseScheduleEnabled) return;
             if (Device.OS == TargetPlatform.Android)
             {
-                if (!MainLayout.Children.Contains(ReccurencePicker))
-                    MainLayout.Children.Add(ReccurencePicker);
+                AddToLayoutOnce(ReccurencePicker);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -273,8 +278,7 @@ namespace LormeBex.Views
             }
             else
             {
-                if (!MainLayout.Children.Contains(ReccurencePicker))
-                    MainLayout.Children.Add(ReccurencePicker);
+                AddToLayoutOnce(ReccurencePicker);
 
                 if (!ReccurencePicker.IsFocused)
                 {
