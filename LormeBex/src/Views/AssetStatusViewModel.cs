@@ -723,17 +723,7 @@ namespace LormeBex.Views
             }
 
             IsSingleSiteBusy = true;
-            try
-            {
-                // The preferred-account check comes first so the auth token is renewed and
-                // App.profileInfo is current before any site data is requested.
-                await PreferredAccountCheck();
-                await refreshAllData();
-            }
-            catch (Exception ex)
-            {
-                App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);
-            }
+            await RefreshAfterPreferredAccountCheck();
             Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
                 IsSingleSiteBusy = false;
@@ -749,8 +739,24 @@ namespace LormeBex.Views
             }
 
             SiteStatusIsBusy = true;
+            await RefreshAfterPreferredAccountCheck();
+            Device.StartTimer(TimeSpan.FromSeconds(2), () =>
+            {
+                SiteStatusIsBusy = false;
+                return false;
+            });
+        }
+
+        /// <summary>
+        /// What both pull-to-refresh commands run; a failure is reported rather than thrown, so
+        /// the caller still clears its busy flag.
+        /// </summary>
+        async Task RefreshAfterPreferredAccountCheck()
+        {
             try
             {
+                // The preferred-account check comes first so the auth token is renewed and
+                // App.profileInfo is current before any site data is requested.
                 await PreferredAccountCheck();
                 await refreshAllData();
             }
@@ -758,11 +764,6 @@ namespace LormeBex.Views
             {
                 App.DataAnalyticsServiceHandle.SendErrors(ex, DateTime.Now);
             }
-            Device.StartTimer(TimeSpan.FromSeconds(2), () =>
-            {
-                SiteStatusIsBusy = false;
-                return false;
-            });
         }
 
         async Task refreshAllData()
