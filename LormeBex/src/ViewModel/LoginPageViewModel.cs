@@ -408,7 +408,7 @@ namespace LormeBex.ViewModel
                 {
                     // Faulted and cancelled requests are handled separately below, so t.Result is
                     // read only when the request succeeded.
-                    if (t.IsCompleted && !t.IsFaulted && !t.IsCanceled)
+                    if (t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion)
                     {
                         // The profile's Language enum value is used as an index into
                         // ProfileListArray. Its position in LangugaeArrayConvereter gives the
