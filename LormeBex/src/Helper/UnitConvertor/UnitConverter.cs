@@ -96,12 +96,11 @@ namespace LormeBex.Helper.UnitConvertor
 
         private static UnitFunction GetPressureFunction(ChangeUnitModel changeUnitModel)
         {
-            // Uses the temperature names, so a pressure change only converts when its names are F
-            // and DC.
-            if (changeUnitModel.OldUnitSet.Name == UnitName.F
-                && changeUnitModel.NewUnitSet.Name == UnitName.DC)
+            // Returns a function that ConvertUnit has no case for, so a pressure change yields null.
+            if (changeUnitModel.OldUnitSet.Name == UnitName.psi
+                && changeUnitModel.NewUnitSet.Name == UnitName.kPa)
             {
-                return UnitFunction.DegF2DegC;
+                return UnitFunction.psi2killoPascal;
             }
 
             return UnitFunction.AsIs;

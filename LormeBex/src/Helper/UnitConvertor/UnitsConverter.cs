@@ -83,9 +83,9 @@ namespace LormeBex.Helper.UnitConvertor
 
         private static UnitFunction GetPressureFunction(ChangeUnitModel changeUnitModel)
         {
-            if (changeUnitModel.OldUnitSet.Name == UnitName.F && changeUnitModel.NewUnitSet.Name == UnitName.DC)
+            if (changeUnitModel.OldUnitSet.Name == UnitName.psi && changeUnitModel.NewUnitSet.Name == UnitName.kPa)
             {
-                return UnitFunction.DegF2DegC;
+                return UnitFunction.psi2killoPascal;
             }
 
             return UnitFunction.AsIs;
