@@ -885,8 +885,8 @@ namespace LormeBex.Modules.ATS_Data
                     }
                     // The annunciator list is read from a property whose name depends on the asset
                     // type. PS0600 uses a literal name; the other types use the name held in
-                    // resources.
-                    List<string> nfpaValues = nfpa.Value.ToString().Replace(" ", "").Split(',').ToList();
+                    // resources. A missing list property reads as an empty list.
+                    List<string> nfpaValues = (nfpa?.Value.ToString() ?? string.Empty).Replace(" ", "").Split(',').ToList();
                     // Whether a row gets a value depends on a telemetry property with the flag's
                     // own name existing. The value itself depends on the flag appearing in the
                     // comma list. If the property is absent, the row shows the placeholder.

@@ -554,9 +554,9 @@ namespace LormeBex.Modules.DMC1000Data
                     // The comma list in ExtendedAnnunATS decides each row's value, e.g.
                     // "Gen1Available, CommonAlarm" becomes ["Gen1Available","CommonAlarm"] once
                     // spaces are removed. A named telemetry property only decides whether the row
-                    // shows a value or the empty marker. If ExtendedAnnunATS is absent, the code
-                    // ends in the catch below with the error banner shown.
-                    List<string> nfpaexValues = ((details.LastTelemetry.Properties.FirstOrDefault(x => x.Name.Equals("ExtendedAnnunATS", StringComparison.OrdinalIgnoreCase))).Value.ToString()).Replace(" ", "").Split(',').ToList();
+                    // shows a value or the empty marker. If ExtendedAnnunATS is absent, the list
+                    // is empty.
+                    List<string> nfpaexValues = ((details.LastTelemetry.Properties.FirstOrDefault(x => x.Name.Equals("ExtendedAnnunATS", StringComparison.OrdinalIgnoreCase)))?.Value.ToString() ?? string.Empty).Replace(" ", "").Split(',').ToList();
                     if (details.LastTelemetry.Properties.Any(x => x.Name.Equals(TransferSwitchData.NfpaExtendedSource1Available, StringComparison.OrdinalIgnoreCase)))
                     {
                         records.Add(new AssetDataEngineItemDetail
