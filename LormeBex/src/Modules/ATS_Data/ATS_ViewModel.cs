@@ -962,8 +962,8 @@ namespace LormeBex.Modules.ATS_Data
             ((WebApiClients)App.User).Assets.GetDetailAsync(AssetId)
                 .ContinueWith((c) =>
                 {
-                    // IsCompleted is also true for a faulted task.
-                    if (c.IsCompleted)
+                    // Only a task that ran to completion has a Result to read.
+                    if (c.Status == TaskStatus.RanToCompletion)
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
