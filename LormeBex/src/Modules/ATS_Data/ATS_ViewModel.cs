@@ -296,11 +296,11 @@ namespace LormeBex.Modules.ATS_Data
                     else
                         annunciatorLoad.Task.ContinueWith(t =>
                         {
-                            // The continuation runs on a thread-pool thread. IsCompleted is also
-                            // true for faulted and canceled tasks, so any finished load replaces
-                            // the bound object.
+                            // The continuation runs on a thread-pool thread, so the bound object
+                            // is replaced on the main thread. IsCompleted is also true for faulted
+                            // and canceled tasks, so any finished load replaces it.
                             if (t.IsCompleted)
-                                TransferSwitchAnnunciator = annunciatorLoad;
+                                Device.BeginInvokeOnMainThread(() => TransferSwitchAnnunciator = annunciatorLoad);
                         });
                     break;
                 case SwitchDataType.Source1:
@@ -312,7 +312,7 @@ namespace LormeBex.Modules.ATS_Data
                         source1Load.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = source1Load;
+                                Device.BeginInvokeOnMainThread(() => SwitchLoadSourceData = source1Load);
                         });
                     break;
                 case SwitchDataType.Source2:
@@ -324,7 +324,7 @@ namespace LormeBex.Modules.ATS_Data
                         source2Load.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = source2Load;
+                                Device.BeginInvokeOnMainThread(() => SwitchLoadSourceData = source2Load);
                         });
                     break;
                 case SwitchDataType.LoadData:
@@ -336,7 +336,7 @@ namespace LormeBex.Modules.ATS_Data
                         loadDataLoad.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                SwitchLoadSourceData = loadDataLoad;
+                                Device.BeginInvokeOnMainThread(() => SwitchLoadSourceData = loadDataLoad);
                         });
                     break;
                 case SwitchDataType.SourceStatus:
@@ -348,7 +348,7 @@ namespace LormeBex.Modules.ATS_Data
                         sourceStatusLoad.Task.ContinueWith(t =>
                         {
                             if (t.IsCompleted)
-                                TransferSwitchSourceStatusItemDetailList = sourceStatusLoad;
+                                Device.BeginInvokeOnMainThread(() => TransferSwitchSourceStatusItemDetailList = sourceStatusLoad);
                         });
                     break;
                 default:

@@ -69,7 +69,7 @@ namespace LormeBex.Modules.DMC1000Data
                         {
                             if (t.IsCompleted)
                             {
-                                TransferSwitchAnnunciator = loadSwitchAnnunciatorSourceData;
+                                Device.BeginInvokeOnMainThread(() => TransferSwitchAnnunciator = loadSwitchAnnunciatorSourceData);
                             }
                         });
                     }
@@ -87,7 +87,7 @@ namespace LormeBex.Modules.DMC1000Data
                         {
                             if (t.IsCompleted)
                             {
-                                SwitchLoadSourceData = loadSwitchSourceData1;
+                                Device.BeginInvokeOnMainThread(() => SwitchLoadSourceData = loadSwitchSourceData1);
                             }
                         });
                     }
@@ -105,7 +105,7 @@ namespace LormeBex.Modules.DMC1000Data
                         {
                             if (t.IsCompleted)
                             {
-                                SwitchLoadSourceData = loadSwitchSourceData2;
+                                Device.BeginInvokeOnMainThread(() => SwitchLoadSourceData = loadSwitchSourceData2);
                             }
                         });
                     }
@@ -125,7 +125,7 @@ namespace LormeBex.Modules.DMC1000Data
                         {
                             if (t.IsCompleted)
                             {
-                                TransferSwitchSourceStatusItemDetailList = loadSwitchSourceData3;
+                                Device.BeginInvokeOnMainThread(() => TransferSwitchSourceStatusItemDetailList = loadSwitchSourceData3);
                             }
                         });
                     }
@@ -143,7 +143,7 @@ namespace LormeBex.Modules.DMC1000Data
                         {
                             if (t.IsCompleted)
                             {
-                                TransferSwitchSourceStatusItemDetailList = loadSwitchSourceData;
+                                Device.BeginInvokeOnMainThread(() => TransferSwitchSourceStatusItemDetailList = loadSwitchSourceData);
                             }
                         });
                     }

@@ -493,9 +493,9 @@ namespace LormeBex.Modules.GeneratorSetAlternator
                         // list with an empty result.
                         if (t.IsCompleted)
                         {
-                            // The continuation runs on whatever thread the task finishes on, and
-                            // the bound list is swapped from there.
-                            GeneratorSetAlternatorItemDetailList = alternatorDataDetailsList;
+                            // The continuation runs on whatever thread the task finishes on, so
+                            // the bound list is swapped on the main thread.
+                            Device.BeginInvokeOnMainThread(() => GeneratorSetAlternatorItemDetailList = alternatorDataDetailsList);
                           
                         }
                     });
