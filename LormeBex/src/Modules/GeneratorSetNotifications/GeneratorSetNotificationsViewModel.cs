@@ -93,8 +93,11 @@ namespace LormeBex.Modules.GeneratorSetNotifications
         #region LoadMore
         public void LoadMoreData()
         {
-            // Both counts are read before the null check below, so GenSetNotificationsLazyList and
-            // Result must be non-null by the time this is called.
+            // Nothing to page in until a load has produced both the result and the visible list.
+            if (GeneratorSetNotificationsList.Result == null || GenSetNotificationsLazyList == null)
+            {
+                return;
+            }
             int _genSetNotificationsLazyListCount = GenSetNotificationsLazyList.Count;
             int _generatorSetNotificationsListCount = GeneratorSetNotificationsList.Result.Count;
 
