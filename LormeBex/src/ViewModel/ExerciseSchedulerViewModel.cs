@@ -409,7 +409,7 @@ namespace LormeBex.ViewModel
                 {
 
                     var time = asset.Properties.Where(d => d.Name.ToLower() == "nextexercisetime").Select(d => d.Value).FirstOrDefault();
-                    timeSpan = time == null ? TimeSpan.Parse(DateTime.Now.ToString()) : TimeSpan.Parse(Convert.ToString(time));
+                    timeSpan = time == null ? DateTime.Now.TimeOfDay : TimeSpan.Parse(Convert.ToString(time));
                     SelectedTime = time == null ? Helper.Common.GetResourceData.GetResourceValueFromAppData("Not_Set") : Convert.ToDateTime(Convert.ToString(time)).ToString("hh:mm tt");
                     SelectedTimeSpan = timeSpan;
                 }
