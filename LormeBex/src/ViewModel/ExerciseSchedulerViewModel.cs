@@ -388,10 +388,10 @@ namespace LormeBex.ViewModel
                 try
                 {
                     var recurrenceDays = asset.Properties.Where(d => d.Name.ToLower() == "nextexerciserepeat").Select(d => d.Value).FirstOrDefault();
-                    // The index is taken only when the raw value equals one of the localised
-                    // texts. Otherwise recurrenceIndex stays at 0.
-                    if (recurrenceDays != null && RecurrenceArray.Contains(recurrenceDays.ToString()))
-                        recurrenceIndex = Array.IndexOf(RecurrenceArray, recurrenceDays.ToString());
+                    // The raw key is mapped to its localised text, whose place in RecurrenceArray
+                    // is the index. An unknown key leaves recurrenceIndex at 0.
+                    if (recurrenceDays != null && RecurrenceValues.ContainsKey(recurrenceDays.ToString()))
+                        recurrenceIndex = Array.IndexOf(RecurrenceArray, GetRecurrenceValue(recurrenceDays));
                     // A missing value shows the literal "Never" rather than localised text.
                     Recurrence = recurrenceDays != null ? GetRecurrenceValue(recurrenceDays) : "Never";
                 }
