@@ -607,7 +607,7 @@ namespace LormeBex.ViewModel
 
         /// <summary>
         /// Sends the Arrow schedule command. It uses dialogService, which SetExerciseParameters
-        /// sets before calling this method.
+        /// sets before calling this method, and rethrows a failure for it to show.
         /// </summary>
         private async Task setExerciseParameters(DayOfWeek dayOfWeek, TimeSpan timeSpan, ExerciseRepeatType repeatType)
         {
@@ -621,6 +621,7 @@ namespace LormeBex.ViewModel
             {
                 App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_EXERCISE_SCHEDULE_SAVE__ARROW, EventActions.FAILED);
                 App.DataAnalyticsServiceHandle.SendErrors(e, DateTime.Now);
+                throw;
             }
         }
 
