@@ -441,16 +441,16 @@ namespace LormeBex.Droid
             try
             {
                 var actionBar = ((Activity)Context).ActionBar;
-                // RadioGroup.Check takes a view id, not a child position. "Site Status" passes 1;
-                // any other type passes 2.
+                // RadioGroup.Check takes a view id, so the segment's button is looked up by its
+                // position: "Site Status" checks the first; any other type the second.
                 if (message.SegmentType == "Site Status" )
                 {
-                    customSegmentedControl.Check(1);
+                    customSegmentedControl.Check(customSegmentedControl.GetChildAt(0).Id);
                     actionBar.Title = "";
                 }
                 else
                 {
-                    customSegmentedControl.Check(2);
+                    customSegmentedControl.Check(customSegmentedControl.GetChildAt(1).Id);
                     actionBar.Title = "";
                 }
             }
