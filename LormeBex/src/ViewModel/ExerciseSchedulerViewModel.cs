@@ -34,13 +34,12 @@ namespace LormeBex.ViewModel
         public IDialogService Service { get; set; }
 
         /// <summary>
-        /// These setters go through Set, which raises the base class PropertyChanged event. The
-        /// properties below also call OnPropertyChanged, which raises the event declared in this
-        /// class.
+        /// Set raises the base class PropertyChanged event, and OnPropertyChanged raises the event
+        /// declared in this class, which is the one the view's bindings listen to.
         /// </summary>
-        public string ErrorHeader { get { return _errorHeader; } set { Set<string>(ref _errorHeader, value); } }
-        public string ErrorText { get { return _errorText; } set { Set<string>(ref _errorText, value); } }
-        public bool IsErrorVisible { get { return _isErrorVisible; } set { Set<bool>(ref _isErrorVisible, value); } }
+        public string ErrorHeader { get { return _errorHeader; } set { Set<string>(ref _errorHeader, value); OnPropertyChanged("ErrorHeader"); } }
+        public string ErrorText { get { return _errorText; } set { Set<string>(ref _errorText, value); OnPropertyChanged("ErrorText"); } }
+        public bool IsErrorVisible { get { return _isErrorVisible; } set { Set<bool>(ref _isErrorVisible, value); OnPropertyChanged("IsErrorVisible"); } }
 
         private string _assetName;
         public bool isRowAlredayTapped = false;
