@@ -192,6 +192,15 @@ namespace LormeBex.Tests
             Touch("tap OK");
             Touch("back");
             Assert.Contains(Lines("<Select Day>", "<Thursday>", "<Select Time>", "<06:30 AM>", "<Repeat>", "<Monthly>"), Touch("tap ExerciseScheduler"));
+
+            // No next exercise time: the time is not set. A save the cloud refuses shows the error.
+            var generator = Asset("Home Standby Generator");
+            generator.Properties = generator.Properties.Where(p => p.Name != "nextexercisetime").ToArray();
+            Touch("back");
+            Assert.Contains(Lines("<Select Time>", "<Not Set>"), Touch("tap ExerciseScheduler"));
+            generator.Status = OperationalStatus.Offline;
+            Touch("tap Save");
+            Assert.Contains(Lines("ErrorHeader", "ErrorText"), Touch("wait ErrorText"));
         }
 
         [Fact]
