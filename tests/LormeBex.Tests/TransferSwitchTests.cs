@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using Android.Preferences;
 using Device;
 using LormeBex.Model;
@@ -143,6 +145,24 @@ namespace LormeBex.Tests
             Assert.NotEqual("EmptyCircle", lamps["Source1Connected"]);
             Assert.Equal("EmptyCircle", lamps["Source2Connected"]);
             Assert.NotEqual("EmptyCircle", lamps["Source2Available"]);
+
+            // A pushed update replaces the page's list on the UI thread.
+            Program.Touch("back");
+            Tap("ActiveTransferSwitch SourceStatus", "== SwitchSourceStatusView ==");
+            var threads = new List<bool>();
+            ((INotifyPropertyChanged)Current.BindingContext).PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "TransferSwitchSourceStatusItemDetailList")
+                    lock (threads) threads.Add(Android.App.DeviceScreen.IsUiThread);
+            };
+            cloud.Cloud.Send(cloud.Cloud.Users[0], Switch, new CommandModel { CommandString = "StartTest" });
+            Assert.True(SpinWait.SpinUntil(() => { lock (threads) return threads.Count > 0; }, 10000));
+            lock (threads) Assert.All(threads, Assert.True);
+
+            // Telemetry without the extended annunciator list: each source reads as not there.
+            Switch.LastTelemetry.Properties = Switch.LastTelemetry.Properties.Where(p => p.Name != "NfpaExtended").ToArray();
+            Program.Touch("back");
+            Assert.Contains("  - Source1Availability | NotAvailable" + NL + "  - Source1Connected | No", Tap("ActiveTransferSwitch SourceStatus", "== SwitchSourceStatusView =="));
         }
 
         [Fact]
@@ -162,13 +182,20 @@ namespace LormeBex.Tests
             var lamps = Lamps();
             Assert.NotEqual("EmptyCircle", lamps["Gen #2 Available"]);
             Assert.Equal("EmptyCircle", lamps["Gen #3 Available"]);
+
+            // Telemetry without the extended annunciator list: each source reads as not there.
+            var master = cloud.Cloud.Assets.First(a => a.Name == "Paralleling Master");
+            master.LastTelemetry.Properties = master.LastTelemetry.Properties.Where(p => p.Name != "ExtendedAnnunATS").ToArray();
+            Program.Touch("back");
+            Assert.Contains("  - Source1Connected | No", Tap("ActiveTransferSwitch SourceStatus", "== SwitchSourceStatusView =="));
         }
+
+        static Page Current => ((NavigationPage)Application.Current.MainPage).CurrentPage;
 
         /// <summary>The annunciator page's lamps: each status and the image it shows.</summary>
         static Dictionary<string, string> Lamps()
         {
-            var page = ((NavigationPage)Application.Current.MainPage).CurrentPage;
-            var list = page.FindByName<ListView>("loadData");
+            var list = Current.FindByName<ListView>("loadData");
             return ((IEnumerable<AssetDataAnnunciatorItemDetail>)list.ItemsSource).ToDictionary(l => l.AnnunciatorStatus, l => l.LedColor);
         }
 
