@@ -606,7 +606,7 @@ namespace LormeBex.ViewModel
 
         /// <summary>
         /// Sends the Arrow schedule command. It uses dialogService, which SetExerciseParameters
-        /// sets before calling this method, and rethrows a failure for it to show.
+        /// sets before calling this method, and rethrows a failure for it to show and report.
         /// </summary>
         private async Task setExerciseParameters(DayOfWeek dayOfWeek, TimeSpan timeSpan, ExerciseRepeatType repeatType)
         {
@@ -616,10 +616,9 @@ namespace LormeBex.ViewModel
                 dialogService.ShowMessage(Helper.Common.GetResourceData.GetResourceValueFromAppData("SchuduledSaved"), Helper.Common.GetResourceData.GetResourceValueFromAppData("Info"));
                 App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_EXERCISE_SCHEDULE_SAVE__ARROW, EventActions.SUCCESS);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 App.DataAnalyticsServiceHandle.SendEvents(EventTags.EVENT_ACTION_EXERCISE_SCHEDULE_SAVE__ARROW, EventActions.FAILED);
-                App.DataAnalyticsServiceHandle.SendErrors(e, DateTime.Now);
                 throw;
             }
         }
