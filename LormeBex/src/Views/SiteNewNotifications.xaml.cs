@@ -65,11 +65,10 @@ namespace LormeBex.Views
                 DependencyService.Get<CustomControl.IDialogService>().ShowPopup((int)Helper.Enum.PopupType.SwipeToMarkAckCoachMark);
             }
             viewModel = new SiteNewNotificationsViewModel(SiteId, siteName);
-            BindingContext = viewModel;
 
             // The permission check is started without being awaited, so IsAuthorized stays false
-            // until it completes and cells or swipes handled before then get no acknowledge
-            // option.
+            // until it completes and swipes handled before then get no acknowledge option; the
+            // page is bound once it has answered, so each cell gets the option it is allowed.
             SetIsAuthorized(SiteId);
             // Built once here and attached in OnAppearing, detached in OnDisappearing, so the page
             // only reacts to connectivity while it is shown.
@@ -107,6 +106,7 @@ namespace LormeBex.Views
                 viewModel.ErrorText = Helper.Common.GetResourceData.GetResourceValueFromAssetsData("ConnectionText");
                 viewModel.IsErrorVisible = true;
             }
+            BindingContext = viewModel;
         }
 
 

@@ -64,10 +64,9 @@ namespace LormeBex.Modules.GeneratorSetNotifications
                 DependencyService.Get<CustomControl.IDialogService>().ShowPopup(2);
             }
             viewModel = new GeneratorSetNotificationsViewModel(AssetId, SiteId, IsArrow);
-            // This runs without being awaited, so tiles bound before the permission check
-            // completes get no acknowledge context action.
+            // This runs without being awaited; it binds the page once the permission check has
+            // answered, so each tile gets the acknowledge context action the user is allowed.
             SetIsAuthorized(SiteId);
-            BindingContext = viewModel;
             menuControl.BackgroundColor = Color.FromRgba(0.0, 0.0, 0.0, 0.6);
             menuControl.IsVisible = false;
             menuControl.PageName = PageIdentifier.GeneratorSetNotifications;
@@ -109,6 +108,7 @@ namespace LormeBex.Modules.GeneratorSetNotifications
                 viewModel.ErrorText = GetResourceData.GetResourceValueFromAssetsData("ConnectionText");
                 viewModel.IsErrorVisible = true;
             }
+            BindingContext = viewModel;
         }
 
         void LoadData_ItemSelected(object sender, SelectedItemChangedEventArgs e)

@@ -65,9 +65,9 @@ namespace LormeBex.Modules.SwitchNotifications
                 DependencyService.Get<IDialogService>().ShowPopup((int)PopupType.SwipeToMarkAckCoachMark);
             }
             viewModel = new SwitchNotificationsViewModel(AssetId, SiteId);
-            BindingContext = viewModel;
             // This runs without awaiting. Until the permission check completes, IsAuthorized is
-            // false, so no swipe or context-menu acknowledge is offered.
+            // false, so no swipe acknowledge is offered; the page is bound once it has answered,
+            // so each tile gets the context-menu acknowledge the user is allowed.
             SetIsAuthorized(SiteId);
             menuControl.BackgroundColor = Color.FromRgba(0, 0, 0, 0.6);
             menuControl.IsVisible = false;
@@ -106,6 +106,7 @@ namespace LormeBex.Modules.SwitchNotifications
                 viewModel.ErrorText = GetResourceData.GetResourceValueFromAssetsData("ConnectionText");
                 viewModel.IsErrorVisible = true;
             }
+            BindingContext = viewModel;
         }
         private void LoadData_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
