@@ -390,7 +390,7 @@ namespace LormeBex.ViewModel
                     // The raw key is mapped to its localised text, whose place in RecurrenceArray
                     // is the index. An unknown key leaves recurrenceIndex at 0.
                     if (recurrenceDays != null && RecurrenceValues.ContainsKey(recurrenceDays.ToString()))
-                        recurrenceIndex = Array.IndexOf(RecurrenceArray, GetRecurrenceValue(recurrenceDays));
+                        recurrenceIndex = Array.IndexOf(RecurrenceArray, RecurrenceValues[recurrenceDays.ToString()]);
                     // A missing value shows the literal "Never" rather than localised text.
                     Recurrence = recurrenceDays != null ? GetRecurrenceValue(recurrenceDays) : "Never";
                 }
